@@ -1,0 +1,4 @@
+public class BuildVerHelper
+{
+    public const int BuildCount = 192;
+}
