@@ -452,6 +452,73 @@ public class CGResource : MonoBehaviour
 
     static public float luaProgress { get; private set; }
 
+    public static IEnumerator UpdateLuaScripts(Action callback)
+    {
+        luaProgress = 0f;
+
+        WWW www = new WWW(GetLuaPath("LuaScriptPathList.txt"));
+        yield return www;
+
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            Debugger.LogError(www.url + " : " + www.error);
+            ShowLuaScriptsError();
+            yield break;
+        }
+
+        string[] scriptPaths = www.text.Replace("\r", string.Empty).Split('\n');
+        www.Dispose();
+
+        for (int i = 0; i < scriptPaths.Length; i++)
+        {
+            string scriptPath = scriptPaths[i].Trim();
+            if (scriptPath == string.Empty)
+            {
+                continue;
+            }
+
+            if (!IsUnderPersistentDataPath("Lua/" + scriptPath))
+            {
+                Debugger.LogError("Invalid lua script name : " + scriptPath);
+                continue;
+            }
+
+            www = new WWW(GetLuaPath(scriptPath));
+            yield return www;
+
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Debugger.LogError(www.url + " : " + www.error);
+                ShowLuaScriptsError();
+                yield break;
+            }
+
+            string savePath = GetResourceLocalPath("Lua/" + scriptPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(savePath));
+            File.WriteAllBytes(savePath, www.bytes);
+            www.Dispose();
+
+            luaProgress = (float)(i + 1) / scriptPaths.Length;
+        }
+
+        luaProgress = 1f;
+        callback();
+    }
+
+    static void ShowLuaScriptsError()
+    {
+        instance.uiCGResource.SetActive(true);
+        instance.text_Title.text = ConstString.Inst.ERRORTEXT_TITLE;
+        instance.text_Content.text = ConstString.Inst.ERRORTEXT_CONTENT_LUA;
+        instance.text_Button.text = ConstString.Inst.ERRORTEXT_BUTTON;
+        instance.event_Check.ClearListener();
+        instance.event_Check.SetListener(EventTriggerType.PointerClick, delegate (UIEvent uiEvent)
+        {
+            instance.uiCGResource.SetActive(false);
+            Application.Quit();
+        });
+    }
+
 	public static UnityEngine.Texture DownloadTexture(string fileName, bool withPlatformText)
     {
         WWW www = null;

@@ -110,7 +110,7 @@ public static class RMSDownlaod
       // try to download successfully. infinity.
       while (true)
       {
-        requestState.request = WebRequest.Create(new Uri(requestState.url));
+        requestState.request = WebRequest.Create(new Uri(requestState.loadPath));
         var downloadLength = requestState.downloadedSize;
         // Asks the server for the bytes from downloadedSize onward.
         requestState.request.Headers.Add("Range", "bytes=" + downloadLength + "-");

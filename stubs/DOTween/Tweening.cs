@@ -1,0 +1,114 @@
+// Stand-in for DOTween (DG.Tweening): tweens run by a hidden runner object on the frame loop, with
+// linear easing; OnComplete runs when a tween reaches its end value.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+	public enum Ease { Unset = 0, Linear = 1, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad }
+
+	public delegate void TweenCallback();
+	public delegate T DOGetter<out T>();
+	public delegate void DOSetter<in T>(T pNewValue);
+
+	public class Tween
+	{
+		internal float duration, elapsed;
+		internal Action<float> apply;
+		internal TweenCallback onComplete;
+		internal object target;
+		public bool active { get; internal set; } = true;
+
+		public bool IsPlaying() { return active; }
+		public bool IsActive() { return active; }
+
+		public void Kill(bool complete = false)
+		{
+			if (!active) return;
+			if (complete) Step(duration - elapsed);
+			active = false;
+		}
+
+		internal void Step(float dt)
+		{
+			elapsed = Mathf.Min(elapsed + dt, duration);
+			apply(duration <= 0f ? 1f : elapsed / duration);
+			if (elapsed >= duration)
+			{
+				active = false;
+				if (onComplete != null) onComplete();
+			}
+		}
+	}
+
+	public class Tweener : Tween { }
+
+	public static class TweenSettingsExtensions
+	{
+		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+		public static T SetEase<T>(this T t, Ease ease) where T : Tween { return t; }
+		public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
+	}
+
+	public static class DOTween
+	{
+		static readonly List<Tween> tweens = new List<Tween>();
+		static TweenRunner runner;
+
+		internal static T Add<T>(T tween) where T : Tween
+		{
+			if (runner == null) runner = new GameObject("[DOTween]").AddComponent<TweenRunner>();
+			tweens.Add(tween);
+			return tween;
+		}
+
+		internal static void Update(float dt)
+		{
+			foreach (Tween t in tweens.ToArray())
+			{
+				if (t.active) t.Step(dt);
+				if (!t.active) tweens.Remove(t);
+			}
+		}
+
+		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+		{
+			float start = getter();
+			return Add(new Tweener { duration = duration, apply = p => setter(start + (endValue - start) * p) });
+		}
+
+		public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
+		{
+			Vector3 start = getter();
+			return Add(new Tweener { duration = duration, apply = p => setter(start + (endValue - start) * p) });
+		}
+
+		public static int Kill(object targetOrId, bool complete = false)
+		{
+			int count = 0;
+			foreach (Tween t in tweens.ToArray())
+				if (t.active && Equals(t.target, targetOrId)) { t.Kill(complete); count++; }
+			return count;
+		}
+
+		public static bool IsTweening(object targetOrId)
+		{
+			foreach (Tween t in tweens) if (t.active && Equals(t.target, targetOrId)) return true;
+			return false;
+		}
+	}
+
+	internal class TweenRunner : MonoBehaviour
+	{
+		void Update() { DOTween.Update(Time.deltaTime); }
+	}
+
+	public static class ShortcutExtensions
+	{
+		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
+		{
+			return DOTween.To(() => target.localScale, v => { if (target != null) target.localScale = v; }, endValue, duration).SetTarget(target);
+		}
+	}
+}

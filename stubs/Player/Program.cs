@@ -1,0 +1,34 @@
+// Stand-in for the Unity player: serves the sample resource folder with the HTTP server stand-in,
+// builds the start scene and runs frames (about 30 a second), printing the log, until the game
+// quits or the process is stopped.
+// Usage: dotnet run --project stubs/Player -- [sample folder]   (inside stubs/isolated.sh)
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		string sample = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine("stubs", "sample"));
+		string persistent = Path.Combine(Path.GetTempPath(), "artifact-player");
+		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
+		Directory.CreateDirectory(persistent);
+		EngineHost.SetPaths(persistent, Path.Combine(sample, "StreamingAssets"));
+
+		using (HttpServer.ResourceServer server = new HttpServer.ResourceServer(Path.Combine(sample, "server")))
+		{
+			server.Start();
+			StartScene.Build();
+			bool stop = false;
+			Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop = true; };
+			while (!stop && !EngineHost.quitRequested)
+			{
+				EngineHost.Frame();
+				Thread.Sleep((int)(EngineHost.frameTime * 1000));
+			}
+			EngineHost.Shutdown();
+		}
+	}
+}

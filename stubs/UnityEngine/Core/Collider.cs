@@ -1,0 +1,9 @@
+// Stand-in for Unity's UnityEngine.Collider: the base of the colliders that rays hit.
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+	}
+}
