@@ -217,7 +217,7 @@ public class CGParticle : MonoBehaviour
 		if (layer == -1)
 			LuaHelper.SetLayerRecursively(particle.transform, null != tmpParent && null != tmpParent.gameObject ? tmpParent.gameObject.layer : 11);
 		else
-			LuaHelper.SetLayerRecursively(particle.transform, 11);
+			LuaHelper.SetLayerRecursively(particle.transform, layer);
 			
 		particle.transform.SetParent(tmpParent != null ? tmpParent : particleRoot.transform);
 		particle.transform.localPosition = tmpPosition;

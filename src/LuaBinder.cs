@@ -7,5 +7,10 @@ public static class LuaBinder
 {
 	public static void Bind(LuaState L)
 	{
+		L.BeginModule(null);
+		L.BeginModule("Pathfinding");
+		Pathfinding_RecastGraphWrap.Register(L);
+		L.EndModule();
+		L.EndModule();
 	}
 }

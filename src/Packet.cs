@@ -606,7 +606,7 @@ public class Packet
     /// defaultValue supplies the type to decode and comes back unchanged where no case applies. A
     /// class instance is filled in place and returned itself.
     /// </summary>
-    public T Read<T>(T defaultValue)
+    public T Read<T>(T defaultValue = default(T))
     {
         object value = defaultValue;
         Read(ref value);

@@ -24,7 +24,7 @@ public class SeqModelSetter : MonoBehaviour
         ReloadBody();
     }
 
-    public void OnDestory()
+    public void OnDestroy()
     {
         foreach (var item in SeqTestSceneMain.modelList)
         {

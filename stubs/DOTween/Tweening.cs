@@ -84,6 +84,35 @@ namespace DG.Tweening
 			return Add(new Tweener { duration = duration, apply = p => setter(start + (endValue - start) * p) });
 		}
 
+		public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
+		{
+			Color start = getter();
+			return Add(new Tweener { duration = duration, apply = p => setter(Color.Lerp(start, endValue, p)) });
+		}
+
+		// Moves through endValues in turn, the i-th leg taking durations[i].
+		public static Tweener ToArray(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3[] endValues, float[] durations)
+		{
+			Vector3 start = getter();
+			float total = 0f;
+			foreach (float d in durations) total += d;
+			return Add(new Tweener { duration = total, apply = p =>
+			{
+				float t = p * total;
+				Vector3 from = start;
+				for (int i = 0; i < endValues.Length; i++)
+				{
+					if (t <= durations[i] || i == endValues.Length - 1)
+					{
+						setter(Vector3.Lerp(from, endValues[i], durations[i] <= 0f ? 1f : t / durations[i]));
+						return;
+					}
+					t -= durations[i];
+					from = endValues[i];
+				}
+			} });
+		}
+
 		public static int Kill(object targetOrId, bool complete = false)
 		{
 			int count = 0;

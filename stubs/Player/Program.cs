@@ -1,7 +1,8 @@
 // Stand-in for the Unity player: serves the sample resource folder with the HTTP server stand-in,
 // builds the start scene and runs frames (about 30 a second), printing the log, until the game
 // quits or the process is stopped.
-// Usage: dotnet run --project stubs/Player -- [sample folder]   (inside stubs/isolated.sh)
+// Usage: dotnet run --project stubs/Player -- [--seq] [sample folder]   (inside stubs/isolated.sh);
+// --seq starts the sequencer test scene instead of the start scene.
 using System;
 using System.IO;
 using System.Threading;
@@ -11,6 +12,8 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
+		bool seq = Array.IndexOf(args, "--seq") >= 0;
+		args = Array.FindAll(args, a => a != "--seq");
 		string sample = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine("stubs", "sample"));
 		string persistent = Path.Combine(Path.GetTempPath(), "artifact-player");
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
@@ -20,7 +23,7 @@ public static class Program
 		using (HttpServer.ResourceServer server = new HttpServer.ResourceServer(Path.Combine(sample, "server")))
 		{
 			server.Start();
-			StartScene.Build();
+			if (seq) SeqTestScene.Build(); else StartScene.Build();
 			bool stop = false;
 			Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop = true; };
 			while (!stop && !EngineHost.quitRequested)

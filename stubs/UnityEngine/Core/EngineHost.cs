@@ -91,6 +91,8 @@ namespace UnityEngine
 			Send("Update");
 			StepRoutines(Phase.Update);
 			Send("LateUpdate");
+			Canvas.SendWillRenderCanvases();
+			Send("OnGUI");
 			StepRoutines(Phase.EndOfFrame);
 
 			foreach (KeyValuePair<Object, float> pending in pendingDestroys.ToArray())

@@ -36,6 +36,9 @@ namespace UnityEngine
 		public string url { get; private set; }
 
 		public WWW(string url) : this(url, (byte[])null) { }
+
+		/// <summary>Escapes s for a URL: %XX codes, a space as '+'.</summary>
+		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
 		public WWW(string url, WWWForm form) : this(url, form.data) { }
 
 		public WWW(string url, byte[] postData)

@@ -1,0 +1,6 @@
+using System.Net.Sockets;
+
+/// <summary>
+/// AsyncClientSocket's error event, with the socket error code, or -1 when there is none.
+/// </summary>
+public delegate void AsyncSocketErrorHandler(object sender, SocketError errorCode);

@@ -1,0 +1,22 @@
+// Stand-in for Unity's RenderTexture: a GPU render target; it holds its size and format and
+// renders nothing.
+namespace UnityEngine
+{
+	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, RGB565 = 4, Default = 7 }
+	public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
+
+	public class RenderTexture : Texture
+	{
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
+		{
+			this.width = width;
+			this.height = height;
+			this.depth = depth;
+			this.format = format;
+		}
+
+		public int depth { get; set; }
+		public RenderTextureFormat format { get; set; }
+		public int antiAliasing { get; set; } = 1;
+	}
+}
