@@ -1436,15 +1436,15 @@ public class CGResource : MonoBehaviour
         www.Dispose();
         www = null;
 
+        if (bundleContainer == null)
+        {
+            bundleContainer = new BundleContainer();
+        }
         if (downloadbundleContainer == null || downloadbundleContainer.bundles.Count == 0)
         {
             Debugger.LogError("Load Resources List Empty !!");
             state = EState.LoadCheckError;
             yield break;
-        }
-        if (bundleContainer == null)
-        {
-            bundleContainer = new BundleContainer();
         }
 
         //sub

@@ -122,7 +122,7 @@ public class LuaBindingTests : EngineTest
 			function UIShop.Start() table.insert(UIShop.calls, 'Start') end
 			function UIShop.OnClick(go) table.insert(UIShop.calls, 'OnClick ' .. tostring(go)) end");
 		Lua.initialized = false;
-		new GameObject("UI_Shop").AddComponent<LuaBehaviour>();
+		Object.DestroyImmediate(new GameObject("UI_Shop").AddComponent<LuaBehaviour>().gameObject);
 		Lua.initialized = true;
 		GameObject clone = new GameObject("UI_Shop(Clone)");
 		clone.AddComponent<LuaBehaviour>();
@@ -143,8 +143,8 @@ public class LuaBindingTests : EngineTest
 	public void LuaEventListenerCallsTheLastFunctionAddedForEachKeyWithSelf()
 	{
 		object[] r = lua.DoString(@"
-			events = {}
-			local function on(name) return function(self, arg) table.insert(events, name .. ' ' .. self.id .. (arg and ' ' .. tostring(arg) or '')) end end
+			events, args = {}, {}
+			local function on(name) return function(self, arg) table.insert(events, name .. ' ' .. self.id) args[name] = arg end end
 			return { id = 'npc' }, on('Start'), on('OnEnable'), on('OnDisable'), on('OnDestroy'), on('TriggerEnter'), on('TriggerExit'), on('Buy'), on('Buy again')");
 		GameObject npc = new GameObject("Npc");
 		LuaEventListener listener = npc.AddComponent<LuaEventListener>();
@@ -162,7 +162,10 @@ public class LuaBindingTests : EngineTest
 		Object.Destroy(npc);
 		EngineHost.Frame();
 
-		Assert.Equal("Start npc, OnDisable npc, OnEnable npc, TriggerEnter npc Wall (UnityEngine.Collider), TriggerExit npc Wall (UnityEngine.Collider), Buy again npc, OnDisable npc, OnDestroy npc",
-			lua.DoString("return table.concat(events, ', ')")[0]);
+		r = lua.DoString("return table.concat(events, ', '), args.TriggerEnter, args.TriggerExit");
+		Assert.Equal("Start npc, OnDisable npc, OnEnable npc, TriggerEnter npc, TriggerExit npc, Buy again npc, OnDisable npc, OnDestroy npc", r[0]);
+		// The event's arguments come after self as one array.
+		Assert.Equal(new object[] { wall }, r[1]);
+		Assert.Equal(new object[] { wall }, r[2]);
 	}
 }

@@ -74,7 +74,7 @@ public class MediaTests : EngineTest
 		RunUntil(() => All<CGAudio>("Sound_Audio_00009").Length == 1);
 		CGAudio sound = All<CGAudio>("Sound_Audio_00009")[0];
 		Assert.True(All<CGAudio>("Music_Audio_00007")[0].audioSource.mute);
-		Assert.False(sound.audioSource.mute);
+		Assert.True(sound.audioSource.isPlaying && !sound.audioSource.mute);
 
 		AudioClip said = Clip("said", 0.2f);
 		int encoded;

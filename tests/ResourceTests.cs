@@ -117,14 +117,14 @@ public class ResourceTests : EngineTest
 		Assert.True(CGResource.loaded);
 		Assert.Equal("bundle d", table);
 		Assert.Equal("bundle a kept", Local("a.unity3d"));
-		Assert.Equal(1, Count("Download Start : d"));
+		Assert.Equal(4, Count("Download Start : "));
 	}
 
 	[Fact]
 	public void VersionedLocalListReadsThePatchListAndAnEmptyResourceListIsALoadCheckError()
 	{
 		File.WriteAllText(Path.Combine(persistent, "BasePackageList.txt"), List("3", Bundle("base1", 1)));
-		byte[] patch = Pack("ResourceList", List("6", Bundle("p", 1)), "p", "bundle p");
+		byte[] patch = Pack("p", "bundle p");
 		Serve(Server + "PatchData/PatchDataList.txt", List("4", Bundle("base1", 1), Bundle("patch1", 5, patch.Length)));
 		Serve(Server + "BasePackage/patch1.zfp", patch);
 		Serve(Server + "Resources/ResourceList.txt", List("7"));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
 using WellFired;
@@ -53,14 +54,15 @@ Bare = recorder({}, 'FireEvent ResumeEvent StopEvent EndEvent UndoEvent Manually
 		return SeqTestScene.Build();
 	}
 
-	/// <summary>Runs frames about 100 a second: SeqTestSceneMain starts a new version check every frame
-	/// until one has finished, so frames much faster than the server's answers never get there.</summary>
+	/// <summary>Runs frames at the player's pace (SeqTestSceneMain starts a new version check every
+	/// frame until one has finished, so racing frames flood the server) for at most a minute.</summary>
 	static void RunPaced(Func<bool> condition)
 	{
-		for (int i = 0; i < 2000 && !condition(); i++)
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!condition() && watch.Elapsed.TotalSeconds < 60)
 		{
 			EngineHost.Frame();
-			Thread.Sleep(10);
+			Thread.Sleep((int)(EngineHost.frameTime * 1000));
 		}
 		Assert.True(condition(), "timed out");
 	}

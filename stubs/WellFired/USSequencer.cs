@@ -44,7 +44,6 @@ namespace WellFired
 
 		public PlaybackDelegate PlaybackFinished;
 		public float Duration = 10f;
-		public float PlaybackRate = 1f;
 
 		float runningTime;
 		bool playing, paused;
@@ -110,7 +109,7 @@ namespace WellFired
 			if (!playing)
 				return;
 
-			runningTime += Time.deltaTime * PlaybackRate;
+			runningTime += Time.deltaTime;
 			foreach (USEventBase e in GetComponentsInChildren<USEventBase>())
 			{
 				if (!fired.Contains(e) && runningTime >= e.FireTime)

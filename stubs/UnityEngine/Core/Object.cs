@@ -144,7 +144,7 @@ namespace UnityEngine
 			return fieldCache[type] = list.ToArray();
 		}
 
-		/// <summary>Points references into the copied hierarchy at the copies, as the engine does.</summary>
+		/// <summary>Points references into the copied hierarchy at the copies and gives the copy its own events, as the engine does.</summary>
 		static void RemapReferences(Object copy, Dictionary<Object, Object> map)
 		{
 			if (copy is GameObject || copy is Transform) return;
@@ -155,6 +155,11 @@ namespace UnityEngine
 				if (value is Object o && map.TryGetValue(o, out target))
 				{
 					field.SetValue(copy, target);
+				}
+				else if (value is Events.UnityEventBase)
+				{
+					// Listeners added at run time are not part of the copy.
+					field.SetValue(copy, Activator.CreateInstance(value.GetType()));
 				}
 				else if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
 				{

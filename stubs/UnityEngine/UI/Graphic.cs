@@ -49,7 +49,8 @@ namespace UnityEngine.UI
 		string content = string.Empty;
 
 		public virtual string text { get { return content; } set { content = value ?? string.Empty; SetVerticesDirty(); } }
-		public int fontSize { get; set; } = 14;
+		int size = 14;
+		public int fontSize { get { return size; } set { size = value; SetVerticesDirty(); } }
 
 		/// <summary>Lays the characters out from the top-left corner (0, 0): one rect per character.</summary>
 		Rect[] Layout()
@@ -87,7 +88,7 @@ namespace UnityEngine.UI
 
 		public float preferredHeight
 		{
-			get { return content.Length == 0 ? 0f : (content.Split('\n').Length) * fontSize; }
+			get { return content.Length == 0 ? 0f : content.Split('\n').Length * fontSize; }
 		}
 
 		/// <summary>Four vertices (top-left, top-right, bottom-right, bottom-left) and two triangles a character.</summary>

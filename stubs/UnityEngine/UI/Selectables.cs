@@ -16,14 +16,6 @@ namespace UnityEngine.UI
 		bool on;
 		public ToggleEvent onValueChanged { get; private set; } = new ToggleEvent();
 
-		/// <summary>A copy starts without the listeners added at run time, as in the engine.</summary>
-		internal override Component CopyComponent(GameObject owner)
-		{
-			Toggle copy = (Toggle)base.CopyComponent(owner);
-			copy.onValueChanged = new ToggleEvent();
-			return copy;
-		}
-
 		public bool isOn
 		{
 			get { return on; }
