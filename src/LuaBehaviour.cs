@@ -29,8 +29,8 @@ public class LuaBehaviour : MonoBehaviour
             LuaState lua = Lua.luaState;
             // Exposes the transform and gameObject as fields of the Lua table named after the
             // object, so Lua handlers can reach them.
-            lua[name + ".transform"] = transform;
-            lua[name + ".gameObject"] = gameObject;
+            lua[name.Replace("UI_", "UI").Replace("(Clone)", string.Empty) + ".transform"] = transform;
+            lua[name.Replace("UI_", "UI").Replace("(Clone)", string.Empty) + ".gameObject"] = gameObject;
         }
         DoFunction("Start");
     }

@@ -26,6 +26,8 @@ public abstract class EngineTest : IDisposable
 		streaming = Directory.CreateDirectory(Path.Combine(root, "StreamingAssets")).FullName;
 		serverRoot = Directory.CreateDirectory(Path.Combine(root, "server")).FullName;
 		EngineHost.SetPaths(persistent, streaming);
+		Artifact.state = Artifact.EState.RMSInitializing;
+		Lua.luaMainScriptName = "LuaArtifact";
 		if (server == null)
 		{
 			server = new HttpServer.ResourceServer(serverRoot);

@@ -1,8 +1,16 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using LuaInterface;
+using Newtonsoft.Json;
 using Pathfinding;
+using Prime31;
 using UnityEngine;
+using UnityEngine.UI;
+using WellFired;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The Lua bindings through scripts run by the real LuaState: the RecastGraph wrap that LuaBinder
@@ -15,6 +23,10 @@ public class LuaBindingTests : EngineTest
 	public LuaBindingTests()
 	{
 		LuaBinder.Bind(lua);
+		lua.BeginClass(typeof(LuaHelper), null);
+		foreach (MethodInfo m in typeof(LuaHelper).GetMethods(BindingFlags.Public | BindingFlags.Static))
+			lua.RegFunction(m.Name, L => CallStatic(L, m));
+		lua.EndClass();
 		Lua.luaState = lua;
 		Lua.initialized = true;
 	}
@@ -26,6 +38,43 @@ public class LuaBindingTests : EngineTest
 		Lua.luaState = null;
 		lua.Dispose();
 	}
+
+	// LuaHelper as the scripts reach it through its generated wrap (the project has none): Lua
+	// values become the parameters' types, trailing values a params array, functions setters.
+	static int CallStatic(IntPtr L, MethodInfo m)
+	{
+		ParameterInfo[] ps = m.GetParameters();
+		object[] args = new object[ps.Length];
+		int n = LuaDLL.lua_gettop(L);
+		for (int i = 0; i < ps.Length; i++)
+		{
+			if (!ps[i].IsDefined(typeof(ParamArrayAttribute)))
+			{
+				args[i] = FromLua(L, i + 1, ps[i].ParameterType);
+				continue;
+			}
+			object[] rest = new object[Math.Max(0, n - i)];
+			for (int k = 0; k < rest.Length; k++) rest[k] = FromLua(L, i + 1 + k, typeof(object));
+			args[i] = rest;
+		}
+		object r = m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, args, null);
+		if (m.ReturnType == typeof(void)) return 0;
+		ToLua.Push(L, r);
+		return 1;
+	}
+
+	static object FromLua(IntPtr L, int i, Type t)
+	{
+		if (t == typeof(Vector3) || t == typeof(object) && LuaDLL.lua_type(L, i) == LuaTypes.LUA_TTABLE) return ToLua.ToVector3(L, i);
+		if (t == typeof(byte[])) return KeraLua.Lua.FromIntPtr(L).ToBuffer(i);
+		object o = ToLua.ToObject(L, i);
+		if (o is LuaFunction f && t.IsGenericType)
+			return typeof(LuaBindingTests).GetMethod(nameof(Setter), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(t.GetGenericArguments()).Invoke(null, new object[] { f });
+		if (o is double d && t != typeof(object)) return t.IsEnum ? Enum.ToObject(t, (int)d) : Convert.ChangeType(d, t);
+		return o;
+	}
+
+	static Action<T> Setter<T>(LuaFunction f) { return v => f.Call(v); }
 
 	// A 20 x 10 floor at y 0 in tiles of 40 cells of 0.25: two tiles along x, two triangles each.
 	const string Graph = @"
@@ -129,14 +178,11 @@ public class LuaBindingTests : EngineTest
 		EngineHost.Frame();
 		clone.SendMessage("OnClick");
 		clone.SendMessage("OnClickEvent", new GameObject("Buy"));
-		GameObject shop = new GameObject("UIShop");
-		shop.AddComponent<LuaBehaviour>();
-		EngineHost.Frame();
 
 		object[] r = lua.DoString("return table.concat(UIShop.calls, ', '), UIShop.transform, UIShop.gameObject");
-		Assert.Equal("Awake UI_Shop(Clone) (UnityEngine.GameObject), Start, OnClick nil, OnClick Buy (UnityEngine.GameObject), Awake UIShop (UnityEngine.GameObject), Start", r[0]);
-		Assert.Same(shop.transform, r[1]);
-		Assert.Same(shop, r[2]);
+		Assert.Equal("Awake UI_Shop(Clone) (UnityEngine.GameObject), Start, OnClick nil, OnClick Buy (UnityEngine.GameObject)", r[0]);
+		Assert.Same(clone.transform, r[1]);
+		Assert.Same(clone, r[2]);
 	}
 
 	[Fact]
@@ -167,5 +213,147 @@ public class LuaBindingTests : EngineTest
 		// The event's arguments come after self as one array.
 		Assert.Equal(new object[] { wall }, r[1]);
 		Assert.Equal(new object[] { wall }, r[2]);
+	}
+
+	[Fact]
+	public void LuaHelperDefinesStringsAndValues()
+	{
+		lua["date"] = new DateTime(2018, 8, 2);
+		lua["curve"] = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(2.5f, 1f));
+		lua["empty"] = new AnimationCurve();
+		object[] r = lua.DoString(@"
+			local H = LuaHelper
+			assert(H.CheckDefine('TW') and H.CheckDefine('ASTAR_NO_ZIP') and not H.CheckDefine('CN'))
+			H.AddDefine('CN') assert(H.CheckDefine('CN'))
+			H.RemoveDefine('CN') assert(not H.CheckDefine('CN'))
+			assert(H.CheckApkMethodVer(20180802) and not H.CheckApkMethodVer(20180801))
+			assert(H.CheckApkMethodVerNew(20180802) and not H.CheckApkMethodVerNew(20180803))
+			assert(H.GetType('NoSuchClass') == nil)
+			assert(H.StringTrim(' \tgold \n') == 'gold' and H.StringReplace('a-b-c', '-', '+') == 'a+b+c')
+			assert(H.GetMoneyString(1234567) == '1,234,567' and H.GetMoneyString(0) == '0' and H.GetMoneyString(-3) == '0')
+			assert(H.GetUnicodeString('h\0i\0') == 'hi' and H.ToUTF8Bytes('\u{E9}') == '\xC3\xA9')
+			assert(H.MD5('abc') == '900150983CD24FB0D6963F7D28E17F72')
+			assert(H.EscapeURL('a b&c') == 'a%20b%26c')
+			assert(H.GetBuildVer() == 192 and H.DayOfWeek(date) == 4 and H.GetAnimationCurveLastTime(curve) == 2.5)
+			assert(not pcall(H.GetAnimationCurveLastTime, empty) and not pcall(H.GetLayerDistances, 32, 1))
+			return H.GetType('LuaHelper'), H.GetLayerDistances(8, 50, 9, 120, 10), H.ToArray({ x = 1, y = 2, z = 3 }, { x = 4, y = 5, z = 6 })");
+
+		Assert.Equal(typeof(LuaHelper), r[0]);
+		float[] distances = (float[])r[1];
+		Assert.Equal((32, 50f, 120f, 0f), (distances.Length, distances[8], distances[9], distances[10]));
+		Assert.Equal(new[] { new Vector3(1f, 2f, 3f), new Vector3(4f, 5f, 6f) }, (Vector3[])r[2]);
+	}
+
+	[Fact]
+	public void LuaHelperWorksOnObjectsComponentsAndUi()
+	{
+		GameObject root = new GameObject("Root"), leaf = new GameObject("Leaf");
+		GameObject branch = new GameObject("Branch");
+		branch.transform.SetParent(root.transform);
+		leaf.transform.SetParent(branch.transform);
+		leaf.SetActive(false);
+		MeshRenderer renderer = leaf.AddComponent<MeshRenderer>();
+		Material shared = new Material(Shader.Find("Lit")) { shaderKeywords = new[] { "FOG", "RIM" } };
+		renderer.sharedMaterial = shared;
+		LuaEventListener from = root.AddComponent<LuaEventListener>(), to = leaf.AddComponent<LuaEventListener>();
+		from.self = "hero";
+		Text text = new GameObject("Label", typeof(RectTransform)).AddComponent<Text>();
+		text.text = "Gold";
+		Animator animator = root.AddComponent<Animator>();
+		var controller = new RuntimeAnimatorController();
+		Toggle toggle = new GameObject("Toggle").AddComponent<Toggle>();
+		InputField input = new GameObject("Input").AddComponent<InputField>();
+		Dropdown dropdown = new GameObject("Dropdown").AddComponent<Dropdown>();
+		foreach (var (k, v) in new (string, object)[] { ("root", root.transform), ("rootGo", root), ("leaf", leaf.transform), ("from", from), ("to", leaf), ("text", text), ("textRect", text.GetComponent<RectTransform>()), ("animator", animator), ("controller", controller), ("toggle", toggle), ("input", input), ("dropdown", dropdown) })
+			lua[k] = v;
+		Handheld.calls.Clear();
+
+		object[] r = lua.DoString(@"
+			local H = LuaHelper
+			H.SetLayerRecursively(root, 5)
+			assert(H.FindChildRecursively(root, 'Leaf') == leaf and H.FindChildRecursively(root, 'None') == nil)
+			H.CopyComponent(from, to)
+			H.SetAnimator(animator, controller)
+			H.ShaderKeywordSwitch(rootGo, 'GLOW', true)
+			H.ShaderKeywordSwitch(rootGo, 'FOG', false)
+			H.SetColor(text, H.GetColor(255, 0, 51, 255))
+			H.AddDropDownOption(dropdown, 'Gold')
+			H.AddToggleOnValueChangeEvent(toggle, function(on) toggled = on end)
+			H.AddInputFieldValueChangeEvent(input, function(s) typed = s end)
+			H.PlayMovie('intro.mp4')
+			H.Vibrate()
+			return H.GetChildRecursively(root), H.GetPreferredWidth(textRect)");
+		toggle.isOn = true;
+		input.text = "hi";
+
+		Assert.Equal(new[] { "Root", "Branch", "Leaf" }, Array.ConvertAll((Transform[])r[0], t => t.name));
+		Assert.Equal(28.0, r[1]);
+		Assert.True(leaf.layer == 5 && root.layer == 5);
+		Assert.Equal("hero", to.self);
+		Assert.Same(controller, animator.runtimeAnimatorController);
+		Assert.Equal(new[] { "RIM", "GLOW" }, renderer.sharedMaterial.shaderKeywords);
+		Assert.Equal(new[] { "FOG", "RIM" }, shared.shaderKeywords);
+		Assert.Equal((Color)new Color32(255, 0, 51, 255), text.color);
+		Assert.Equal("Gold", dropdown.options[0].text);
+		Assert.Equal(new object[] { true, "hi" }, lua.DoString("return toggled, typed"));
+		Assert.Equal(new[] { "PlayFullScreenMovie intro.mp4", "Vibrate" }, Handheld.calls);
+	}
+
+	[Fact]
+	public void LuaHelperTweensReachTheirEndValuesThenCallBack()
+	{
+		lua.DoString(@"
+			local H = LuaHelper
+			done, colors, points = {}, {}, {}
+			local function finished(...) table.insert(done, table.concat({ ... }, ' ')) end
+			color = H.TweenColor(function(c) colors[#colors + 1] = c end, H.GetColor(0, 0, 0, 255), H.GetColor(255, 255, 255, 255), 1.5, 1, finished, 'color', 'A')
+			move = H.TweenVector3(function(v) last = v end, { x = 0, y = 0, z = 0 }, { x = 3, y = 0, z = 6 }, 0.5, 1, finished, 'move', 'B')
+			path = H.TweenVector3s(function(v) points[#points + 1] = v end, { x = 0, y = 0, z = 0 }, H.ToArray({ x = 1, y = 0, z = 0 }, { x = 1, y = 0, z = 1 }), 2, 1, finished, 'path')
+			killed = H.TweenVector3(function(v) end, { x = 0, y = 0, z = 0 }, { x = 1, y = 1, z = 1 }, 5, 1, finished, 'killed')
+			H.TweenKill(nil, true)");
+		EngineHost.RunFrames(30);
+		Assert.Equal(new object[] { "move B" }, lua.DoString("return table.unpack(done)"));
+		Assert.Equal(new object[] { true, true, 3.0, 6.0 }, lua.DoString("return LuaHelper.TweenIsPlaying(color), LuaHelper.TweenIsPlaying(path), last.x, last.z"));
+		lua.DoString("LuaHelper.TweenKill(killed, true)");
+		EngineHost.RunFrames(31);
+
+		object[] r = lua.DoString("return table.concat(done, ', '), LuaHelper.TweenIsPlaying(color), colors[#colors], points[30].x, points[30].z, points[#points].x, points[#points].z");
+		Assert.Equal("move B, killed, color A, path", r[0]);
+		Assert.Equal(false, r[1]);
+		Assert.Equal(Color.white, r[2]);
+		Assert.Equal((1.0, 0.0, 1.0, 1.0), (Math.Round((double)r[3], 4), Math.Round((double)r[4], 4), (double)r[5], (double)r[6]));
+	}
+
+	[Fact]
+	public void LuaHelperPathsSequencesAndNotifications()
+	{
+		Seeker seeker = new GameObject("Walker").AddComponent<Seeker>();
+		USSequencer sequencer = new GameObject("Cutscene").AddComponent<USSequencer>();
+		lua["seeker"] = seeker;
+		lua["sequencer"] = sequencer;
+		EtceteraAndroid.scheduled.Clear();
+		lua.DoString(@"
+			local H = LuaHelper
+			assert(not pcall(H.InvokePlaybackFinishedDelegate, sequencer))
+			H.StartPath(seeker, { x = 1, y = 0, z = 2 }, { x = 5, y = 0, z = 2 }, function(p, args) walked, walkArgs = p, args end, 'run', 3)
+			assert(walked == nil)
+			H.AddPlaybackFinishedDelegate(sequencer, function(s) finished = s end)
+			H.InvokePlaybackFinishedDelegate(sequencer)
+			H.ClearAllNotifications('notifications.json')
+			H.AddNotifications(60, 'Energy', 'Full', 'Come back')
+			H.AddNotifications(3600, 'Gift', 'Daily', 'A gift waits')
+			H.SaveNotifications('notifications.json')
+			emptyPath = H.GetEmptyPath()");
+		EngineHost.Frame();
+		Assert.Equal(2, EtceteraAndroid.scheduled.Count);
+		Assert.Equal(EtceteraAndroid.scheduled.Keys, JsonConvert.DeserializeObject<List<int>>(File.ReadAllText(System.IO.Path.Combine(persistent, "notifications.json"))));
+		lua.DoString("LuaHelper.ClearAllNotifications('notifications.json')");
+
+		object[] r = lua.DoString("return walked, walkArgs, finished, emptyPath");
+		Assert.Equal(new[] { new Vector3(1f, 0f, 2f), new Vector3(5f, 0f, 2f) }, ((Pathfinding.Path)r[0]).vectorPath);
+		Assert.Equal(new object[] { "run", 3.0 }, (object[])r[1]);
+		Assert.Same(sequencer, r[2]);
+		Assert.Empty((List<Vector3>)r[3]);
+		Assert.Empty(EtceteraAndroid.scheduled);
 	}
 }

@@ -46,34 +46,34 @@ public class MediaTests : EngineTest
 	[Fact]
 	public void AudioPlaysFadesSwitchesAndRoundTripsVoice()
 	{
-		Install(Clip("Audio_00007", 2f), Clip("Audio_00008", 2f), Clip("Audio_00009", 0.5f));
-		CGAudio.PlayMusic(7);
-		RunUntil(() => All<CGAudio>("Music_Audio_00007").Length == 1);
-		CGAudio first = All<CGAudio>("Music_Audio_00007")[0];
+		Install(Clip("Audio_00017", 2f), Clip("Audio_00018", 2f), Clip("Audio_00019", 0.5f));
+		CGAudio.PlayMusic(17);
+		RunUntil(() => All<CGAudio>("Music_Audio_00017").Length == 1);
+		CGAudio first = All<CGAudio>("Music_Audio_00017")[0];
 		Assert.True(first.audioSource.isPlaying && first.audioSource.loop);
 		Assert.True(first.audioSource.volume < 0.1f);
 		EngineHost.RunFrames(30);
 		Assert.True(first.audioSource.volume >= 0.8f);
-		CGAudio.PlayMusic(7);
+		CGAudio.PlayMusic(17);
 		EngineHost.RunFrames(2);
-		Assert.Single(All<CGAudio>("Music_Audio_00007"));
+		Assert.Single(All<CGAudio>("Music_Audio_00017"));
 
-		CGAudio.PlayMusic(8);
-		RunUntil(() => All<CGAudio>("Music_Audio_00008").Length == 1);
-		CGAudio second = All<CGAudio>("Music_Audio_00008")[0];
+		CGAudio.PlayMusic(18);
+		RunUntil(() => All<CGAudio>("Music_Audio_00018").Length == 1);
+		CGAudio second = All<CGAudio>("Music_Audio_00018")[0];
 		EngineHost.RunFrames(5);
 		Assert.True(first.audioSource.volume < 0.8f && second.audioSource.volume > 0f);
 		RunUntil(() => first == null);
-		CGAudio.PlayMusic(7);
+		CGAudio.PlayMusic(17);
 		EngineHost.RunFrames(2);
-		Assert.Single(All<CGAudio>("Music_Audio_00007"));
-		Assert.Equal(1, Count("LoadAsset Audio_00007"));
+		Assert.Single(All<CGAudio>("Music_Audio_00017"));
+		Assert.Equal(1, Count("LoadAsset Audio_00017"));
 
 		CGAudio.SwitchMusic(false);
-		CGAudio.PlaySound(9);
-		RunUntil(() => All<CGAudio>("Sound_Audio_00009").Length == 1);
-		CGAudio sound = All<CGAudio>("Sound_Audio_00009")[0];
-		Assert.True(All<CGAudio>("Music_Audio_00007")[0].audioSource.mute);
+		CGAudio.PlaySound(19);
+		RunUntil(() => All<CGAudio>("Sound_Audio_00019").Length == 1);
+		CGAudio sound = All<CGAudio>("Sound_Audio_00019")[0];
+		Assert.True(All<CGAudio>("Music_Audio_00017")[0].audioSource.mute);
 		Assert.True(sound.audioSource.isPlaying && !sound.audioSource.mute);
 
 		AudioClip said = Clip("said", 0.2f);
@@ -95,7 +95,7 @@ public class MediaTests : EngineTest
 		CGAudio.SwitchMusic(true);
 		CGAudio.SwitchSound(true);
 		CGAudio.SwitchVoice(true);
-		Assert.False(All<CGAudio>("Music_Audio_00007")[0].audioSource.mute || played.audioSource.mute);
+		Assert.False(All<CGAudio>("Music_Audio_00017")[0].audioSource.mute || played.audioSource.mute);
 		EngineHost.RunFrames(16);
 		Assert.True(sound == null);
 	}
