@@ -80,7 +80,7 @@ namespace UnityEngine
 			{
 				// A RectTransform takes the place of the plain Transform.
 				t.TakeOver((Transform)components[0]);
-				components[0].DestroyNow();
+				components[0].MarkDestroyed();
 				components[0] = t;
 			}
 			else
