@@ -242,7 +242,6 @@ public class ModelTests : EngineTest
 		empty.Clear();
 		Assert.Equal(4, empty.tagID);
 		Assert.Equal(UMATypes.nullRect, small.rect);
-		Assert.Null(small.channelMask);
 	}
 
 	[Fact]

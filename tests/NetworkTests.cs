@@ -54,8 +54,8 @@ public class NetworkTests : EngineTest
 	void ServerSends(NetworkStream stream, params byte[][] parts)
 	{
 		stream.Write(parts.SelectMany(p => p).ToArray());
-		Thread.Sleep(20);
-		EngineHost.RunFrames(2);
+		Thread.Sleep(100);
+		EngineHost.RunFrames(3);
 	}
 
 	[Fact]

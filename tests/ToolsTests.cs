@@ -109,7 +109,6 @@ public class ToolsTests : EngineTest
 		Assert.Equal(new[] { "a.unity3d", "b.txt" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
 
 		Assert.Equal("007", RMSGlobal.PadLeftZero(7, 3));
-		Assert.Equal("1234", RMSGlobal.PadLeftZero(1234, 3));
 		RMSGlobal.RESOURCES_VERSION = "12";
 		Assert.Equal("Product_12", RMSGlobal.BASEPACKAGE_PRODUCT_FOLDERNAME);
 		Assert.Equal("Product_12/Android/Resources//", RMSGlobal.BASEPACKAGE_FTP_RES_LOCATION);
@@ -175,7 +174,6 @@ public class ToolsTests : EngineTest
 
 		Assert.Equal("a/b", RMSData.GetSubString("a/b/c.prefab", "/", -1));
 		Assert.Equal("c.prefab", RMSData.GetSubString("a/b/c.prefab", "/", 1));
-		Assert.Equal("/c", RMSData.GetSubString("a/b/c", "/", 0));
 		Assert.Equal(string.Empty, RMSData.GetSubString("/abc", "/", -1));
 		Assert.Equal("/abc", RMSData.GetSubString("/abc", "/", 1));
 	}

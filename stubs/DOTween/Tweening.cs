@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-	public enum Ease { Unset = 0, Linear = 1, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad }
+	public enum Ease { Linear = 1 }
 
 	public delegate void TweenCallback();
 	public delegate T DOGetter<out T>();
@@ -17,11 +17,9 @@ namespace DG.Tweening
 		internal float duration, elapsed;
 		internal Action<float> apply;
 		internal TweenCallback onComplete;
-		internal object target;
-		public bool active { get; internal set; } = true;
+		internal bool active = true;
 
 		public bool IsPlaying() { return active; }
-		public bool IsActive() { return active; }
 
 		public void Kill(bool complete = false)
 		{
@@ -48,7 +46,6 @@ namespace DG.Tweening
 	{
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { return t; }
-		public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
 	}
 
 	public static class DOTween
@@ -70,12 +67,6 @@ namespace DG.Tweening
 				if (t.active) t.Step(dt);
 				if (!t.active) tweens.Remove(t);
 			}
-		}
-
-		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-		{
-			float start = getter();
-			return Add(new Tweener { duration = duration, apply = p => setter(start + (endValue - start) * p) });
 		}
 
 		public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
@@ -112,20 +103,6 @@ namespace DG.Tweening
 				}
 			} });
 		}
-
-		public static int Kill(object targetOrId, bool complete = false)
-		{
-			int count = 0;
-			foreach (Tween t in tweens.ToArray())
-				if (t.active && Equals(t.target, targetOrId)) { t.Kill(complete); count++; }
-			return count;
-		}
-
-		public static bool IsTweening(object targetOrId)
-		{
-			foreach (Tween t in tweens) if (t.active && Equals(t.target, targetOrId)) return true;
-			return false;
-		}
 	}
 
 	internal class TweenRunner : MonoBehaviour
@@ -137,7 +114,7 @@ namespace DG.Tweening
 	{
 		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
 		{
-			return DOTween.To(() => target.localScale, v => { if (target != null) target.localScale = v; }, endValue, duration).SetTarget(target);
+			return DOTween.To(() => target.localScale, v => { if (target != null) target.localScale = v; }, endValue, duration);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's resource server and web API: a small HTTP/1.1 server on 127.0.0.1.
+// Stand-in for the game's resource server and web API: a small HTTP/1.1 server on 127.0.0.1:80.
 // GET serves files from Root (query ignored, 404 when missing); POST answers a form
 // (application/x-www-form-urlencoded) with its fields as a JSON object and echoes any other body.
 // Every response is sent with Content-Length and Connection: close.
@@ -18,30 +18,22 @@ namespace HttpServer
 		TcpListener listener;
 
 		public string Root { get; set; }
-		public int Port { get; private set; }
 
-		public ResourceServer(string root, int port = 80)
+		public ResourceServer(string root)
 		{
 			Root = root;
-			Port = port;
 		}
 
 		public void Start()
 		{
-			listener = new TcpListener(IPAddress.Loopback, Port);
+			listener = new TcpListener(IPAddress.Loopback, 80);
 			listener.Start();
-			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			new Thread(AcceptLoop) { IsBackground = true }.Start();
-		}
-
-		public void Stop()
-		{
-			listener?.Stop();
 		}
 
 		public void Dispose()
 		{
-			Stop();
+			listener?.Stop();
 		}
 
 		void AcceptLoop()

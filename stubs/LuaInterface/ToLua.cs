@@ -214,20 +214,18 @@ namespace LuaInterface
 		static bool CheckType(Lua l, Type t, int pos)
 		{
 			LuaType lt = l.Type(pos);
-			if (t == typeof(object) || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(LuaOut<>))
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(LuaOut<>))
 				return true;
 			if (lt == LuaType.Nil)
 				return !t.IsValueType;
 			if (t == typeof(bool))
 				return lt == LuaType.Boolean;
-			if (t.IsPrimitive || t == typeof(LayerMask))
+			if (t.IsPrimitive)
 				return lt == LuaType.Number;
-			if (t == typeof(string))
-				return lt == LuaType.String;
-			if (t == typeof(Vector3) || t == typeof(Bounds) || t.IsArray && lt == LuaType.Table)
+			if (t == typeof(Vector3) || t.IsArray && lt == LuaType.Table)
 				return lt == LuaType.Table;
 			if (lt == LuaType.Function)
-				return t == typeof(LuaFunction) || typeof(Delegate).IsAssignableFrom(t);
+				return typeof(Delegate).IsAssignableFrom(t);
 			return t.IsInstanceOfType(ToLua.ToAny(l, pos));
 		}
 	}

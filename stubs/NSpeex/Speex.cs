@@ -87,15 +87,9 @@ namespace NSpeex
 			Marshal.FreeHGlobal(bits);
 		}
 
-		// Decodes the packets in inData[inOffset..inOffset+inCount) (or one lost frame); returns the samples written.
+		// Decodes the packets in inData[inOffset..inOffset+inCount); returns the samples written.
 		public int Decode(byte[] inData, int inOffset, int inCount, short[] outData, int outOffset, bool lostFrame)
 		{
-			if (lostFrame)
-			{
-				fixed (short* q = outData.AsSpan(outOffset, frame))
-					Native.speex_decode_int(state, IntPtr.Zero, q);
-				return frame;
-			}
 			int o = outOffset;
 			for (int i = inOffset, end = inOffset + inCount; i < end; o += frame)
 			{

@@ -9,13 +9,11 @@ namespace Pathfinding
 {
 	public class RecastGraph : NavGraph
 	{
-		public enum RelevantGraphSurfaceMode { DoNotRequire, RequireForAll }
+		public enum RelevantGraphSurfaceMode { DoNotRequire }
 
 		public class NavmeshTile
 		{
-			public int x, z, w, d;
 			public Int3[] verts;
-			public int[] tris;
 			public TriangleMeshNode[] nodes;
 		}
 
@@ -54,7 +52,7 @@ namespace Pathfinding
 				Vector3 min = b.min, max = Vector3.Min(b.max, forcedBounds.max);
 				var verts = new[] { new Int3(min), new Int3(new Vector3(max.x, min.y, min.z)), new Int3(new Vector3(max.x, min.y, max.z)), new Int3(new Vector3(min.x, min.y, max.z)) };
 				ReplaceTile(x, z, 1, 1, verts, new[] { 0, 1, 2, 0, 2, 3 }, true);
-				statusCallback?.Invoke(new Progress((i + 1f) / tiles.Length, "Building tile " + x + "," + z));
+				statusCallback?.Invoke(new Progress((i + 1f) / tiles.Length));
 			}
 		}
 
@@ -65,13 +63,12 @@ namespace Pathfinding
 		{
 			int index = z * tileXCount + x;
 			Vector3 offset = worldSpace ? Vector3.zero : GetTileBounds(x, z).min;
-			var tile = new NavmeshTile { x = x, z = z, w = w, d = d, verts = verts, tris = tris, nodes = new TriangleMeshNode[tris.Length / 3] };
+			var tile = new NavmeshTile { verts = verts, nodes = new TriangleMeshNode[tris.Length / 3] };
 			for (int i = 0; i < tile.nodes.Length; i++)
 			{
-				int k = i * 3, tileBits = index << TileIndexOffset;
+				int k = i * 3;
 				tile.nodes[i] = new TriangleMeshNode
 				{
-					v0 = tileBits | tris[k], v1 = tileBits | tris[k + 1], v2 = tileBits | tris[k + 2],
 					a = (Vector3)verts[tris[k]] + offset, b = (Vector3)verts[tris[k + 1]] + offset, c = (Vector3)verts[tris[k + 2]] + offset,
 				};
 			}
@@ -211,8 +208,7 @@ namespace Pathfinding
 				foreach (var (o, dir, lo, hi) in new[] { (origin.x, d.x, min.x, max.x), (origin.z, d.z, min.z, max.z) })
 					if (dir != 0f)
 						t = Mathf.Min(t, ((dir > 0f ? hi : lo) - o) / dir);
-			hit = new GraphHitInfo { origin = origin, point = origin + d * t };
-			hit.node = PointOnNavmesh(hit.point, null);
+			hit = new GraphHitInfo { point = origin + d * t };
 			for (float s = 0f; trace != null && s <= t * d.magnitude; s += cellSize)
 			{
 				GraphNode node = PointOnNavmesh(origin + d.normalized * s, null);

@@ -7,17 +7,15 @@ using Pathfinding;
 
 public delegate void OnScanStatus(Progress progress);
 public delegate void OnPathDelegate(Path p);
-public enum GraphUpdateThreading { UnityThread, SeparateThread }
+public enum GraphUpdateThreading { UnityThread }
 
 public class Seeker : MonoBehaviour
 {
 	readonly List<(Path, OnPathDelegate)> pending = new List<(Path, OnPathDelegate)>();
 
-	public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback)
+	public void StartPath(Vector3 start, Vector3 end, OnPathDelegate callback)
 	{
-		Path p = new Path { vectorPath = new List<Vector3> { start, end } };
-		pending.Add((p, callback));
-		return p;
+		pending.Add((new Path { vectorPath = new List<Vector3> { start, end } }, callback));
 	}
 
 	void Update()
@@ -36,12 +34,10 @@ namespace Pathfinding
 	public struct Progress
 	{
 		public readonly float progress;
-		public readonly string description;
 
-		public Progress(float progress, string description)
+		public Progress(float progress)
 		{
 			this.progress = progress;
-			this.description = description;
 		}
 	}
 
@@ -96,16 +92,14 @@ namespace Pathfinding
 	// A triangle of the navmesh, with its corners in world space.
 	public class TriangleMeshNode : GraphNode
 	{
-		public int v0, v1, v2;
 		internal Vector3 a, b, c;
 	}
 
 	public class NNConstraint
 	{
-		public bool constrainWalkability = true;
 		public bool walkable = true;
 
-		public bool Suitable(GraphNode node) => !constrainWalkability || node.Walkable == walkable;
+		public bool Suitable(GraphNode node) => node.Walkable == walkable;
 	}
 
 	public struct NNInfo
@@ -116,8 +110,7 @@ namespace Pathfinding
 
 	public struct GraphHitInfo
 	{
-		public Vector3 origin, point;
-		public GraphNode node;
+		public Vector3 point;
 	}
 
 	public class Path

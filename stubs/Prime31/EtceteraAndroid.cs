@@ -6,15 +6,8 @@ namespace Prime31
 {
 	public class AndroidNotificationConfiguration
 	{
-		public long secondsFromNow;
-		public string title, subtitle, tickerText;
-
 		public AndroidNotificationConfiguration(long secondsFromNow, string title, string subtitle, string tickerText)
 		{
-			this.secondsFromNow = secondsFromNow;
-			this.title = title;
-			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 

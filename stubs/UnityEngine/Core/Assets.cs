@@ -1,5 +1,5 @@
 // Stand-in for Unity's asset types in a plain form: TextAsset, Texture/Texture2D (size read from a
-// PNG header; pixels held as colors), AssetBundle and Resources. A bundle's asset is a TextAsset
+// PNG header), AssetBundle and Resources. A bundle's asset is a TextAsset
 // named after the asset holding the bundle file's bytes, unless the host placed an engine object
 // under that bundle and name (EngineHost.PlaceInBundle / PlaceResource), as the engine would have
 // serialized it.
@@ -13,16 +13,14 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] content;
-		public TextAsset() : this(new byte[0]) { }
 		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
 		public TextAsset(byte[] bytes) { content = bytes; }
 		public byte[] bytes { get { return content; } }
 		public string text { get { return Encoding.UTF8.GetString(content); } }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureWrapMode { Clamp = 1 }
+	public enum FilterMode { Point = 0, Bilinear = 1 }
 
 	public class Texture : Object
 	{
@@ -34,18 +32,11 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		Color[] pixels;
-
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		public Texture2D(int width, int height)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
-			pixels = new Color[width * height];
 		}
-
-		public TextureFormat format { get; private set; }
 
 		/// <summary>Takes a PNG's size from its header; the pixels are not decoded.</summary>
 		public bool LoadImage(byte[] data)
@@ -53,22 +44,13 @@ namespace UnityEngine
 			if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
 			width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
 			height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
-			pixels = new Color[width * height];
 			return true;
 		}
-
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-		public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 	}
 
 	public class AssetBundleRequest : AsyncOperation
 	{
 		public Object asset { get; internal set; }
-		public Object[] allAssets { get; internal set; }
 	}
 
 	public class AssetBundle : Object
@@ -83,8 +65,6 @@ namespace UnityEngine
 			content = bytes;
 		}
 
-		public Object LoadAsset(string assetName) { return LoadAsset(assetName, typeof(Object)); }
-
 		public Object LoadAsset(string assetName, Type type)
 		{
 			Object asset;
@@ -93,8 +73,6 @@ namespace UnityEngine
 			return type.IsInstanceOfType(asset) ? asset : null;
 		}
 
-		public T LoadAsset<T>(string assetName) where T : Object { return (T)LoadAsset(assetName, typeof(T)); }
-
 		public AssetBundleRequest LoadAssetAsync(string assetName, Type type)
 		{
 			return new AssetBundleRequest { asset = LoadAsset(assetName, type) };
@@ -102,10 +80,9 @@ namespace UnityEngine
 
 		public AssetBundleRequest LoadAllAssetsAsync()
 		{
-			List<Object> all = new List<Object>();
 			foreach (KeyValuePair<string, Object> pair in placed)
-				if (pair.Key.StartsWith(name + "/", StringComparison.Ordinal)) all.Add(pair.Value);
-			return new AssetBundleRequest { allAssets = all.ToArray(), asset = all.Count > 0 ? all[0] : null };
+				if (pair.Key.StartsWith(name + "/", StringComparison.Ordinal)) return new AssetBundleRequest { asset = pair.Value };
+			return new AssetBundleRequest();
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)

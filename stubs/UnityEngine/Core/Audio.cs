@@ -1,5 +1,5 @@
 // Stand-in for Unity's AudioClip (sample data held in memory) and AudioSource (plays nothing; holds
-// its state: clip, volume, mute, loop, time, isPlaying until the clip's length has passed).
+// its state: clip, volume, mute, loop, time, isPlaying from Play until the clip's length has passed).
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
@@ -40,7 +40,6 @@ namespace UnityEngine
 		public bool mute { get; set; }
 		public bool loop { get; set; }
 		public float time { get; set; }
-		public float pitch { get; set; } = 1f;
 
 		public bool isPlaying
 		{
@@ -48,7 +47,5 @@ namespace UnityEngine
 		}
 
 		public void Play() { startedAt = Time.time; }
-		public void Stop() { startedAt = -1f; }
-		public void Pause() { startedAt = -1f; }
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Component, Behaviour and MonoBehaviour: components attached to a game
 // object, the messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, ...)
-// found by name as the engine does, coroutines and Invoke.
+// found by name as the engine does, and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,20 +18,12 @@ namespace UnityEngine
 		public override string name { get { return attachedTo != null ? attachedTo.name : base.name; } set { if (attachedTo != null) attachedTo.name = value; else base.name = value; } }
 
 		public T GetComponent<T>() { return attachedTo.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return attachedTo.GetComponent(type); }
-		public Component GetComponent(string type) { return attachedTo.GetComponent(type); }
 		public T[] GetComponents<T>() { return attachedTo.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return attachedTo.GetComponents(type); }
-		public T GetComponentInChildren<T>() { return attachedTo.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return attachedTo.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return attachedTo.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() { return attachedTo.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return attachedTo.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return attachedTo.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return attachedTo.GetComponentInParent<T>(); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return attachedTo.GetComponentsInParent<T>(includeInactive); }
-		public bool CompareTag(string tag) { return attachedTo.CompareTag(tag); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { attachedTo.SendMessage(methodName, value, options); }
 
 		internal override void DestroyNow()
 		{
@@ -141,13 +133,11 @@ namespace UnityEngine
 			return methods[name] = found;
 		}
 
-		internal bool SendMessageNow(string message, params object[] args)
+		internal void SendMessageNow(string message)
 		{
-			if (!(this is MonoBehaviour mb)) return false;
+			if (!(this is MonoBehaviour mb)) return;
 			MethodInfo method = FindMessage(GetType(), message);
-			if (method == null) return false;
-			mb.InvokeMessage(method, method.GetParameters().Length == 0 ? null : args);
-			return true;
+			if (method != null) mb.InvokeMessage(method, null);
 		}
 	}
 
@@ -186,21 +176,9 @@ namespace UnityEngine
 			return co;
 		}
 
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			MethodInfo method = FindMessage(GetType(), methodName);
-			return StartCoroutine((IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new object[] { value }));
-		}
-
 		public void StopCoroutine(Coroutine routine)
 		{
 			if (routine != null) routine.Stop();
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in Routines.ToArray())
-				if (co.Runs(routine)) co.Stop();
 		}
 
 		public void StopAllCoroutines()
@@ -210,34 +188,5 @@ namespace UnityEngine
 		}
 
 		internal void RoutineEnded(Coroutine co) { Routines.Remove(co); }
-
-		public void Invoke(string methodName, float time)
-		{
-			StartCoroutine(InvokeLater(methodName, time, -1f));
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			StartCoroutine(InvokeLater(methodName, time, repeatRate));
-		}
-
-		public void CancelInvoke() { invokeGeneration++; }
-		public void CancelInvoke(string methodName) { invokeGeneration++; }
-
-		int invokeGeneration;
-
-		IEnumerator InvokeLater(string methodName, float time, float repeatRate)
-		{
-			int generation = invokeGeneration;
-			if (time > 0) yield return new WaitForSeconds(time);
-			while (generation == invokeGeneration)
-			{
-				SendMessageNow(methodName);
-				if (repeatRate < 0) yield break;
-				yield return new WaitForSeconds(repeatRate);
-			}
-		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -1,6 +1,5 @@
-// Stand-in for Unity's coroutine types: YieldInstruction, Coroutine, WaitForSeconds,
-// WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction (WaitUntil, WaitWhile) and
-// AsyncOperation. A coroutine steps once a frame through EngineHost, following nested
+// Stand-in for Unity's coroutine types: Coroutine, WaitForFixedUpdate, CustomYieldInstruction
+// and AsyncOperation. A coroutine steps once a frame through EngineHost, following nested
 // IEnumerators and the instruction it yielded last.
 using System;
 using System.Collections;
@@ -8,16 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal readonly float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -27,34 +17,16 @@ namespace UnityEngine
 		public virtual void Reset() { }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
-	public class AsyncOperation : YieldInstruction
+	public class AsyncOperation
 	{
 		public virtual bool isDone { get; internal set; } = true;
-		public virtual float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		object waitingOn;
-		float resumeTime;
 		internal bool finished;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -62,8 +34,6 @@ namespace UnityEngine
 			this.owner = owner;
 			stack.Push(routine);
 		}
-
-		internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 
 		internal void Stop()
 		{
@@ -78,9 +48,7 @@ namespace UnityEngine
 		{
 			object w = waitingOn;
 			if (w is WaitForFixedUpdate) return phase == EngineHost.Phase.Fixed;
-			if (w is WaitForEndOfFrame) return phase == EngineHost.Phase.EndOfFrame;
 			if (phase != EngineHost.Phase.Update) return false;
-			if (w is WaitForSeconds) return Time.time >= resumeTime;
 			if (w is Coroutine co) return co.finished;
 			if (w is AsyncOperation op) return op.isDone;
 			if (w is CustomYieldInstruction cy) return !cy.keepWaiting;
@@ -118,7 +86,6 @@ namespace UnityEngine
 					continue;
 				}
 				waitingOn = current;
-				if (current is WaitForSeconds ws) resumeTime = Time.time + ws.seconds;
 				return;
 			}
 		}

@@ -1,5 +1,5 @@
-// Host-side entry of the engine stand-in, outside Unity's API: runs frames (Start, FixedUpdate,
-// Update, coroutines, LateUpdate, end of frame, deferred destroys), sets the application paths
+// Host-side entry of the engine stand-in, outside Unity's API: runs frames (Start, coroutines,
+// Update, LateUpdate, OnGUI, deferred destroys), sets the application paths
 // and takes the scene down. The Player stand-in and the tests drive the game through it.
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		internal enum Phase { Fixed, Update, EndOfFrame }
+		internal enum Phase { Fixed, Update }
 
 		static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
@@ -28,7 +28,6 @@ namespace UnityEngine
 			Application.persistentDataPath = persistentDataPath;
 			Application.streamingAssetsPath = streamingAssetsPath;
 			Application.dataPath = System.IO.Path.GetDirectoryName(streamingAssetsPath);
-			Application.temporaryCachePath = System.IO.Path.Combine(persistentDataPath, "Cache");
 		}
 
 		/// <summary>Places an engine object in a bundle as the engine would have serialized it there.</summary>
@@ -74,10 +73,9 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.frameCount++;
-			Time.deltaTime = Time.timeScale * frameTime;
+			Time.deltaTime = frameTime;
 			Time.unscaledDeltaTime = frameTime;
 			Time.time += Time.deltaTime;
-			Time.unscaledTime += frameTime;
 			Time.realtimeSinceStartup = (float)clock.Elapsed.TotalSeconds;
 
 			foreach (Behaviour b in Behaviours())
@@ -86,14 +84,12 @@ namespace UnityEngine
 				b.started = true;
 				b.SendMessageNow("Start");
 			}
-			Send("FixedUpdate");
 			StepRoutines(Phase.Fixed);
 			Send("Update");
 			StepRoutines(Phase.Update);
 			Send("LateUpdate");
 			Canvas.SendWillRenderCanvases();
 			Send("OnGUI");
-			StepRoutines(Phase.EndOfFrame);
 
 			foreach (KeyValuePair<Object, float> pending in pendingDestroys.ToArray())
 			{
@@ -136,7 +132,6 @@ namespace UnityEngine
 			AssetBundle.placed.Clear();
 			Resources.placed.Clear();
 			quitRequested = false;
-			Time.timeScale = 1f;
 		}
 	}
 }

@@ -6,8 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
@@ -15,9 +13,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool isStatic { get; set; }
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name, params Type[] components)
 		{
@@ -99,12 +94,6 @@ namespace UnityEngine
 				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 		public T[] GetComponents<T>() { return Convert<T>(GetComponents(typeof(T))); }
 		public Component[] GetComponents(Type type)
 		{
@@ -113,20 +102,14 @@ namespace UnityEngine
 				if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
 			return list.ToArray();
 		}
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
+		public T GetComponentInChildren<T>(bool includeInactive)
 		{
-			Component[] found = GetComponentsInChildren(type, includeInactive);
-			return found.Length > 0 ? found[0] : null;
+			Component[] found = GetComponentsInChildren(typeof(T), includeInactive);
+			return found.Length > 0 ? (T)(object)found[0] : default(T);
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Convert<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> list = new List<Component>();
@@ -141,15 +124,14 @@ namespace UnityEngine
 			foreach (Transform child in transform.Children()) child.gameObject.CollectInChildren(type, includeInactive, list);
 		}
 
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component GetComponentInParent(Type type)
+		public T GetComponentInParent<T>()
 		{
 			for (Transform t = transform; t != null; t = t.parent)
 			{
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
+				Component c = t.gameObject.GetComponent(typeof(T));
+				if (c != null) return (T)(object)c;
 			}
-			return null;
+			return default(T);
 		}
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
 		{
@@ -161,8 +143,6 @@ namespace UnityEngine
 
 		static T[] Convert<T>(Component[] found) { return Array.ConvertAll(found, c => (T)(object)c); }
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject g in FindObjectsOfType<GameObject>())
@@ -170,21 +150,13 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject FindWithTag(string tag)
+		public static GameObject FindGameObjectWithTag(string tag)
 		{
-			GameObject[] found = FindGameObjectsWithTag(tag);
-			return found.Length > 0 ? found[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Array.FindAll(FindObjectsOfType<GameObject>(), g => g.tag == tag);
+			return Array.Find(FindObjectsOfType<GameObject>(), g => g.tag == tag);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName) { SendMessage(methodName, null); }
+		public void SendMessage(string methodName, object value)
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
@@ -196,12 +168,8 @@ namespace UnityEngine
 				ParameterInfo[] ps = method.GetParameters();
 				mb.InvokeMessage(method, ps.Length == 0 ? null : new object[] { value });
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (Transform t in GetComponentsInChildren<Transform>(true)) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		internal override void DestroyNow()

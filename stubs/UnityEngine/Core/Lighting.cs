@@ -2,7 +2,7 @@
 // lighting values held as set; nothing is lit.
 namespace UnityEngine
 {
-	public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
+	public enum LightShadows { None = 0, Soft = 2 }
 
 	public class Light : Behaviour
 	{

@@ -5,7 +5,6 @@ namespace UnityEngine
 	public class SphereCollider : Collider
 	{
 		public float radius { get; set; } = 0.5f;
-		public Vector3 center { get; set; }
 	}
 
 	public static class Physics
@@ -17,10 +16,10 @@ namespace UnityEngine
 			bool found = false;
 			foreach (SphereCollider sphere in Object.FindObjectsOfType<SphereCollider>())
 			{
-				if (!sphere.enabled || (layerMask & (1 << sphere.gameObject.layer)) == 0) continue;
+				if ((layerMask & (1 << sphere.gameObject.layer)) == 0) continue;
 				Vector3 scale = sphere.transform.lossyScale;
 				float r = sphere.radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
-				Vector3 fromCenter = ray.origin - sphere.transform.TransformPoint(sphere.center);
+				Vector3 fromCenter = ray.origin - sphere.transform.position;
 				float b = Vector3.Dot(fromCenter, ray.direction), c = fromCenter.sqrMagnitude - r * r;
 				if (c <= 0f || b > 0f || b * b < c) continue;
 				float distance = -b - Mathf.Sqrt(b * b - c);

@@ -2,8 +2,8 @@
 // renders nothing.
 namespace UnityEngine
 {
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, RGB565 = 4, Default = 7 }
-	public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
+	public enum RenderTextureFormat { RGB565 = 4, Default = 7 }
+	public enum RenderTextureReadWrite { Default = 0 }
 
 	public class RenderTexture : Texture
 	{
@@ -11,11 +11,9 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
 			this.format = format;
 		}
 
-		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
 		public int antiAliasing { get; set; } = 1;
 	}

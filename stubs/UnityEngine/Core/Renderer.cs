@@ -14,17 +14,15 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-		public Material(Shader shader) { this.shader = shader; }
+		public Material(Shader shader) { }
 		public Material(Material source)
 		{
 			name = source.name;
-			shader = source.shader;
 			mainTextureOffset = source.mainTextureOffset;
 			shaderKeywords = source.shaderKeywords;
 			values = new Dictionary<string, object>(source.values);
 		}
 
-		public Shader shader { get; set; }
 		public Vector2 mainTextureOffset { get; set; }
 		public string[] shaderKeywords { get; set; } = new string[0];
 

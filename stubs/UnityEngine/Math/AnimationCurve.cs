@@ -1,5 +1,4 @@
-// Stand-in for Unity's AnimationCurve and Keyframe: keys sorted by time, Evaluate as a cubic
-// Hermite spline between keys (tangents are slopes) and clamped before the first and after the last.
+// Stand-in for Unity's AnimationCurve and Keyframe: keys sorted by time.
 using System;
 
 namespace UnityEngine
@@ -9,16 +8,11 @@ namespace UnityEngine
 	{
 		public float time;
 		public float value;
-		public float inTangent;
-		public float outTangent;
 
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent)
+		public Keyframe(float time, float value)
 		{
 			this.time = time;
 			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
 		}
 	}
 
@@ -27,38 +21,14 @@ namespace UnityEngine
 	{
 		Keyframe[] m_Keys;
 
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys
+		public AnimationCurve(params Keyframe[] keys)
 		{
-			get { return (Keyframe[])m_Keys.Clone(); }
-			set
-			{
-				m_Keys = (Keyframe[])(value ?? new Keyframe[0]).Clone();
-				Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time));
-			}
+			m_Keys = (Keyframe[])keys.Clone();
+			Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time));
 		}
 
 		public int length => m_Keys.Length;
 
 		public Keyframe this[int index] => m_Keys[index];
-
-		public float Evaluate(float time)
-		{
-			int n = m_Keys.Length;
-			if (n == 0)
-				return 0f;
-			if (time <= m_Keys[0].time)
-				return m_Keys[0].value;
-			if (time >= m_Keys[n - 1].time)
-				return m_Keys[n - 1].value;
-			int i = 1;
-			while (m_Keys[i].time < time)
-				i++;
-			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
-			float dt = k1.time - k0.time, s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
-			return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * k0.outTangent * dt
-				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * k1.inTangent * dt;
-		}
 	}
 }

@@ -80,17 +80,6 @@ namespace UnityEngine
 			m10 * v.x + m11 * v.y + m12 * v.z,
 			m20 * v.x + m21 * v.y + m22 * v.z);
 
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 r = new Matrix4x4();
-				for (int i = 0; i < 16; i++)
-					r[i / 4, i % 4] = this[i % 4, i / 4];
-				return r;
-			}
-		}
-
 		// Adjugate over determinant; a singular matrix gives the zero matrix, as in Unity.
 		public Matrix4x4 inverse
 		{

@@ -1,9 +1,8 @@
 // Stand-in for Unity's UnityEngine.UI graphics: Graphic (marked dirty, rebuilt at the end of the
 // frame through OnPopulateMesh), Text (one quad per character, fontSize/2 wide and fontSize high,
 // lines on '\n', a <quad size=N .../> tag an N by N quad on its first character; its preferred size
-// is that layout's extent) and Slider.
+// is that layout's extent) and Slider (value clamped to 0..1).
 using System.Text.RegularExpressions;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -117,23 +116,12 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		public class SliderEvent : UnityEvent<float> { }
-
 		float current;
-		public float minValue { get; set; }
-		public float maxValue { get; set; } = 1f;
-		public SliderEvent onValueChanged { get; } = new SliderEvent();
 
 		public float value
 		{
 			get { return current; }
-			set
-			{
-				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (v == current) return;
-				current = v;
-				onValueChanged.Invoke(v);
-			}
+			set { current = Mathf.Clamp01(value); }
 		}
 	}
 }

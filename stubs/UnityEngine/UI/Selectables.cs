@@ -61,8 +61,6 @@ namespace UnityEngine.UI
 			public string text { get; set; }
 		}
 
-		public class DropdownEvent : UnityEvent<int> { }
-
 		protected internal class DropdownItem : MonoBehaviour
 		{
 			public Text text;
@@ -81,17 +79,14 @@ namespace UnityEngine.UI
 
 		public RectTransform template;
 		public List<OptionData> options { get; set; } = new List<OptionData>();
-		public DropdownEvent onValueChanged { get; } = new DropdownEvent();
 
-		/// <summary>Clamped to the options; a change is reported to onValueChanged.</summary>
+		/// <summary>Clamped to the options.</summary>
 		public int value
 		{
 			get { return selected; }
 			set
 			{
-				if (value == selected || options.Count == 0) return;
-				selected = Mathf.Clamp(value, 0, options.Count - 1);
-				onValueChanged.Invoke(selected);
+				if (options.Count > 0) selected = Mathf.Clamp(value, 0, options.Count - 1);
 			}
 		}
 
