@@ -236,7 +236,7 @@ public class PaymentTests : EngineTest
 	[Fact]
 	public void PublisherApiPostsFormsOnlyWithAChannel()
 	{
-		Artifact.PublicIP = "10.0.0.1";
+		Artifact.PublicIP = "203.0.113.7";
 		Artifact.Channel_no = "7";
 		Lua980X.API_PlayerInfo("u1", "5", "s2", "acc");
 		Lua980X.API_PlayerPayment("60", "u1", "acc", "s2", "600", "gp", "T9");
@@ -249,7 +249,7 @@ public class PaymentTests : EngineTest
 		{
 			Lua980X.API_PlayerInfo("u1", "5", "s2", "acc");
 			JObject info = Posted("[QUARIZO] {");
-			Assert.Equal("u1,10.0.0.1,5,7,s2,acc", string.Join(",", new[] { "player_id", "ip", "level", "channel_sn", "server_no", "account" }.Select(k => (string)info[k])));
+			Assert.Equal("u1,203.0.113.7,5,7,s2,acc", string.Join(",", new[] { "player_id", "ip", "level", "channel_sn", "server_no", "account" }.Select(k => (string)info[k])));
 			Assert.True(DateTime.TryParse((string)info["time"], out DateTime _));
 			Lua980X.API_PlayerPayment("60", "u1", "acc", "s2", "600", "gp", "T9");
 			JObject pay = Posted("[QUARIZO] payment {");
