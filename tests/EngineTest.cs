@@ -37,6 +37,13 @@ public abstract class EngineTest : IDisposable
 		Application.logMessageReceived += OnLog;
 	}
 
+	/// <summary>Takes the server down, so that it cannot be reached; the next test starts it again.</summary>
+	protected static void StopServer()
+	{
+		server.Dispose();
+		server = null;
+	}
+
 	void OnLog(string condition, string stackTrace, LogType type)
 	{
 		lock (log) log.Add(type + ": " + condition);

@@ -52,6 +52,7 @@ public class StartTests : EngineTest
 	[Fact]
 	public void UnreachableServerShowsTheDialogWhoseClickQuits()
 	{
+		StopServer();
 		StartScene.Build();
 		CGResource resource = Object.FindObjectOfType<CGResource>();
 		RunUntil(() => resource.uiCGResource.activeSelf);
