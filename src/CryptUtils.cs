@@ -7,27 +7,29 @@ using System.Text;
 /// </summary>
 public static class CryptUtils
 {
-	private static Aes Create(string key, string iv)
+	private static RijndaelManaged Create(string key, string iv)
 	{
-		Aes aes = Aes.Create();
-		aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key));
-		aes.IV = MD5.HashData(Encoding.UTF8.GetBytes(iv));
+		RijndaelManaged aes = new RijndaelManaged();
+		aes.Mode = CipherMode.CBC;
+		aes.Padding = PaddingMode.PKCS7;
+		aes.Key = new SHA256Managed().ComputeHash(Encoding.UTF8.GetBytes(key));
+		aes.IV = new MD5CryptoServiceProvider().ComputeHash(Encoding.UTF8.GetBytes(iv));
 		return aes;
 	}
 
 	public static byte[] EnCrypt(byte[] data, string key, string iv)
 	{
-		using (Aes aes = Create(key, iv))
+		using (RijndaelManaged aes = Create(key, iv))
 		{
-			return aes.EncryptCbc(data, aes.IV);
+			return aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length);
 		}
 	}
 
 	public static byte[] DeCrypt(byte[] data, string key, string iv)
 	{
-		using (Aes aes = Create(key, iv))
+		using (RijndaelManaged aes = Create(key, iv))
 		{
-			return aes.DecryptCbc(data, aes.IV);
+			return aes.CreateDecryptor().TransformFinalBlock(data, 0, data.Length);
 		}
 	}
 }

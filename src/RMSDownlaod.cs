@@ -88,10 +88,10 @@ public static class RMSDownlaod
       {
         Debug.Log("Download Done : " + requestState.bundleInfo.name);
         requestState.Clear();
-        RMSWebLoad.downloadList.Remove(requestState);
-
         RMSWebLoad.totalDecompressCount += 1;
         RMSWebLoad.decompressQueue.Enqueue(requestState);
+
+        RMSWebLoad.downloadList.Remove(requestState);
       }
     }
     catch (Exception e)
@@ -145,10 +145,10 @@ public static class RMSDownlaod
              {
                Debug.Log("Download Done : " + requestState.bundleInfo.name);
                requestState.Clear();
-               RMSWebLoad.downloadList.Remove(requestState);
-
                RMSWebLoad.totalDecompressCount += 1;
                RMSWebLoad.decompressQueue.Enqueue(requestState);
+
+               RMSWebLoad.downloadList.Remove(requestState);
              }
            }
            catch (Exception e)
