@@ -1,27 +1,49 @@
 using System;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
 using LuaInterface;
-using Pathfinding;
 
 /// <summary>
-/// Makes C# delegates of the types the wraps take from Lua functions.
+/// Makes C# delegates of any type from Lua functions: the delegate calls the function with its
+/// arguments and takes the function's first result as its own.
 /// </summary>
 public static class DelegateFactory
 {
 	public static Delegate CreateDelegate(Type t, LuaFunction func)
 	{
-		if (t == typeof(GraphNodeDelegateCancelable))
+		MethodInfo invoke = t.GetMethod("Invoke");
+		ParameterExpression[] ps = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+		Expression call = Expression.Call(Expression.Constant(new LuaCall(func, invoke.ReturnType)), typeof(LuaCall).GetMethod("Invoke"),
+			Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
+		if (invoke.ReturnType != typeof(void))
+			call = Expression.Convert(call, invoke.ReturnType);
+		return Expression.Lambda(t, call, ps).Compile();
+	}
+
+	internal class LuaCall
+	{
+		readonly LuaFunction func;
+		readonly Type returnType;
+
+		public LuaCall(LuaFunction func, Type returnType)
 		{
-			// Goes on while the Lua function returns a true value (anything but nil and false).
-			return new GraphNodeDelegateCancelable(node =>
-			{
-				object[] r = func.Call(node);
-				return r != null && r[0] != null && !false.Equals(r[0]);
-			});
+			this.func = func;
+			this.returnType = returnType;
 		}
-		if (t == typeof(OnScanStatus))
+
+		public object Invoke(object[] args)
 		{
-			return new OnScanStatus(progress => func.Call(progress));
+			object[] r = func.Call(args);
+			object o = r != null ? r[0] : null;
+			// A bool result is Lua's truth: anything but nil and false.
+			if (returnType == typeof(bool))
+				return o != null && !false.Equals(o);
+			if (o is double d && returnType.IsEnum)
+				return Enum.ToObject(returnType, (long)d);
+			if (o is double n && returnType.IsPrimitive)
+				return Convert.ChangeType(n, returnType);
+			return o == null && returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : o;
 		}
-		throw new LuaException("Delegate " + t.FullName + " not register");
 	}
 }

@@ -23,10 +23,6 @@ public class LuaBindingTests : EngineTest
 	public LuaBindingTests()
 	{
 		LuaBinder.Bind(lua);
-		lua.BeginClass(typeof(LuaHelper), null);
-		foreach (MethodInfo m in typeof(LuaHelper).GetMethods(BindingFlags.Public | BindingFlags.Static))
-			lua.RegFunction(m.Name, L => CallStatic(L, m));
-		lua.EndClass();
 		Lua.luaState = lua;
 		Lua.initialized = true;
 	}
@@ -38,43 +34,6 @@ public class LuaBindingTests : EngineTest
 		Lua.luaState = null;
 		lua.Dispose();
 	}
-
-	// LuaHelper as the scripts reach it through its generated wrap (the project has none): Lua
-	// values become the parameters' types, trailing values a params array, functions setters.
-	static int CallStatic(IntPtr L, MethodInfo m)
-	{
-		ParameterInfo[] ps = m.GetParameters();
-		object[] args = new object[ps.Length];
-		int n = LuaDLL.lua_gettop(L);
-		for (int i = 0; i < ps.Length; i++)
-		{
-			if (!ps[i].IsDefined(typeof(ParamArrayAttribute)))
-			{
-				args[i] = FromLua(L, i + 1, ps[i].ParameterType);
-				continue;
-			}
-			object[] rest = new object[Math.Max(0, n - i)];
-			for (int k = 0; k < rest.Length; k++) rest[k] = FromLua(L, i + 1 + k, typeof(object));
-			args[i] = rest;
-		}
-		object r = m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, args, null);
-		if (m.ReturnType == typeof(void)) return 0;
-		ToLua.Push(L, r);
-		return 1;
-	}
-
-	static object FromLua(IntPtr L, int i, Type t)
-	{
-		if (t == typeof(Vector3) || t == typeof(object) && LuaDLL.lua_type(L, i) == LuaTypes.LUA_TTABLE) return ToLua.ToVector3(L, i);
-		if (t == typeof(byte[])) return KeraLua.Lua.FromIntPtr(L).ToBuffer(i);
-		object o = ToLua.ToObject(L, i);
-		if (o is LuaFunction f && t.IsGenericType)
-			return typeof(LuaBindingTests).GetMethod(nameof(Setter), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(t.GetGenericArguments()).Invoke(null, new object[] { f });
-		if (o is double d && t != typeof(object)) return t.IsEnum ? Enum.ToObject(t, (int)d) : Convert.ChangeType(d, t);
-		return o;
-	}
-
-	static Action<T> Setter<T>(LuaFunction f) { return v => f.Call(v); }
 
 	// A 20 x 10 floor at y 0 in tiles of 40 cells of 0.25: two tiles along x, two triangles each.
 	const string Graph = @"
@@ -308,10 +267,10 @@ public class LuaBindingTests : EngineTest
 		lua.DoString("LuaHelper.TweenKill(killed, true)");
 		EngineHost.RunFrames(31);
 
-		object[] r = lua.DoString("return table.concat(done, ', '), LuaHelper.TweenIsPlaying(color), colors[#colors], points[30].x, points[30].z, points[#points].x, points[#points].z");
+		object[] r = lua.DoString("return table.concat(done, ', '), LuaHelper.TweenIsPlaying(color), colors[#colors].r + colors[#colors].g + colors[#colors].b + colors[#colors].a, points[30].x, points[30].z, points[#points].x, points[#points].z");
 		Assert.Equal("move B, killed, color A, path", r[0]);
 		Assert.Equal(false, r[1]);
-		Assert.Equal(Color.white, r[2]);
+		Assert.Equal(4.0, r[2]);
 		Assert.Equal((1.0, 0.0, 1.0, 1.0), (Math.Round((double)r[3], 4), Math.Round((double)r[4], 4), (double)r[5], (double)r[6]));
 	}
 

@@ -142,12 +142,6 @@ public class ResourceTests : EngineTest
 		Assert.True(ReadList(Path.Combine(persistent, "BasePackageList.txt")).bundles.ContainsKey("patch1"));
 	}
 
-	static int ReadString(IntPtr L)
-	{
-		ToLua.Push(L, ((BinaryReader)ToLua.CheckObject(L, 1, typeof(BinaryReader))).ReadString());
-		return 1;
-	}
-
 	[Fact]
 	public void LoadCallsBackAfterDependenciesSharesRequestsAndUnloadsByLock()
 	{
@@ -163,9 +157,7 @@ public class ResourceTests : EngineTest
 		EngineHost.PlaceInBundle("heroes", "Hero", prefab);
 		using (LuaState L = new LuaState())
 		{
-			L.BeginClass(typeof(BinaryReader), null);
-			L.RegFunction("ReadString", ReadString);
-			L.EndClass();
+			LuaBinder.Bind(L);
 			L.DoString("function loaded(name, asset) lname, lasset = name, asset end function data(r) items = (items or '') .. r:ReadString() end");
 			List<string> got = new List<string>();
 

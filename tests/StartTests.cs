@@ -146,6 +146,30 @@ public class StartTests : EngineTest
 	}
 
 	[Fact]
+	public void MainScriptReachesTheGameClassesThroughLuaBinder()
+	{
+		MemoryStream items = new MemoryStream();
+		new BinaryWriter(items).Write("sword");
+		EngineHost.PlaceResource("Data/Items", new TextAsset(items.ToArray()));
+		StartGame(new Dictionary<string, string> { { "Logic/LuaArtifact.lua", @"
+			money = LuaHelper.GetMoneyString(1234567)
+			CGNetwork.onCommand = function(main, sub, packet) command = string.format('%d/%d:%d', main, sub, packet:ReadInt32()) end
+			CGResource.ResourcesLoadData('Data/Items', function(reader) item = reader:ReadString() end)
+			local listener = UnityEngine.GameObject.New('Npc'):AddComponent(typeof(LuaEventListener))
+			listener.self = { id = 'npc' }
+			listener:AddListener('Buy', function(self) bought = self.id end)
+			listener:OnEvent('Buy')
+			local ok, e = pcall(LuaHelper.StringTrim, 5)
+			wrong = not ok and e:find('invalid arguments to method: LuaHelper.StringTrim', 1, true) ~= nil" } });
+		Packet packet = new Packet();
+		packet.Write(300);
+		CGNetwork.onCommand(1, 2, packet);
+		CGNetwork.onCommand = null;
+
+		Assert.Equal(new object[] { "1,234,567", "1/2:300", "sword", "npc", true }, Lua.DoString("return money, command, item, bought, wrong"));
+	}
+
+	[Fact]
 	public void LuaLocalizerCopiesListedScriptsToPersistentData()
 	{
 		File.WriteAllText(Path.Combine(streaming, "LuaScriptPathList.txt"), "Lua/a.lua\r\n\r\nLua/sub/b.lua\r\n");

@@ -304,7 +304,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 		Assert.Equal(0.0, Lua.DoString("return #urls")[0]);
 		text.OnPointerClick(new PointerEventData(null) { position = center + new Vector2(-150f, 40f) });
 		Assert.Equal("shop", Lua.DoString("return urls[1]")[0]);
-		Assert.Equal(center + new Vector2(-150f, 40f), (Vector2)Lua.DoString("return clickedAt")[0]);
+		Assert.Equal(new object[] { center.x - 150.0, center.y + 40.0 }, Lua.DoString("return clickedAt.x, clickedAt.y"));
 
 		// The quad's three frames step every 0.3 s, then the round pauses for max(updateInterval, roundInterval).
 		images[1].roundInterval = 1f;

@@ -27,7 +27,7 @@ namespace LuaInterface
 
 	public enum LuaTypes
 	{
-		LUA_TTABLE = 5, LUA_TFUNCTION,
+		LUA_TNIL, LUA_TBOOLEAN, LUA_TLIGHTUSERDATA, LUA_TNUMBER, LUA_TSTRING, LUA_TTABLE, LUA_TFUNCTION, LUA_TUSERDATA,
 	}
 
 	public enum LuaGCOptions

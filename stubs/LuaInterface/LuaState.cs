@@ -24,25 +24,31 @@ namespace LuaInterface
 			local function wrap(f) return function(...) return chk(f(...)) end end
 			log, read, gc, eq, tostr = wrap(log), wrap(read), wrap(gc), wrap(eq), wrap(tostr)
 			local classes = {}
-			local function index(o, k)
-				local mt = getmetatable(o)
+			-- o is nil for a class table's static members
+			local function lookup(mt, o, k)
 				while mt do
 					local v = rawget(mt, k)
 					if v ~= nil then return v end
-					local g = mt[".get"][k]
+					local g = rawget(mt, ".get")[k]
 					if g then return g(o) end
-					mt = classes[mt[".base"]]
+					g = type(k) == "number" and rawget(mt, ".geti")
+					if g then return g(o, k) end
+					mt = classes[rawget(mt, ".base")]
 				end
 			end
-			local function newindex(o, k, v)
-				local mt = getmetatable(o)
-				while mt do
-					local s = mt[".set"][k]
+			local function assign(mt, o, k, v)
+				local c = mt
+				while c do
+					local s = rawget(c, ".set")[k]
 					if s then return s(o, v) end
-					mt = classes[mt[".base"]]
+					c = classes[rawget(c, ".base")]
 				end
-				error("field or property " .. tostring(k) .. " does not exist", 2)
+				if o == nil then return rawset(mt, k, v) end
+				error("field or property " .. tostring(k) .. " does not exist", 3)
 			end
+			local function index(o, k) return lookup(getmetatable(o), o, k) end
+			local function newindex(o, k, v) return assign(getmetatable(o), o, k, v) end
+			local statics = { __index = function(c, k) return lookup(c, nil, k) end, __newindex = function(c, k, v) return assign(c, nil, k, v) end }
 			local function path(name, create)
 				local t, last = _G, nil
 				for k in name:gmatch("[^%.]+") do
@@ -57,13 +63,16 @@ namespace LuaInterface
 				return t, last
 			end
 			local T = { wrap = wrap, ud = setmetatable({}, { __mode = "v" }), obj = { __cs = true, __gc = gc, __eq = eq, __tostring = tostr } }
-			function T.class(name, base)
-				local mt = { __cs = true, __gc = gc, __eq = eq, __tostring = tostr, __index = index, __newindex = newindex, [".get"] = {}, [".set"] = {}, [".base"] = base }
+			function T.class(name, base, t)
+				local mt = { __cs = true, __gc = gc, __eq = eq, __tostring = tostr, __index = index, __newindex = newindex, [".get"] = {}, [".set"] = {}, [".base"] = base, [".type"] = t }
 				classes[name] = mt
 				local t, k = path(name, true)
-				t[k] = mt
+				-- a nested class registered first left a plain table here
+				if type(rawget(t, k)) == "table" then for kk, vv in pairs(rawget(t, k)) do rawset(mt, kk, vv) end end
+				rawset(t, k, setmetatable(mt, statics))
 				return mt
 			end
+			function typeof(c) return rawget(c, ".type") end
 			function T.get(name) local t, k = path(name) if t then return t[k] end end
 			function T.set(name, v) local t, k = path(name) if t then t[k] = v end end
 			print = function(...)
@@ -365,7 +374,8 @@ namespace LuaInterface
 		}
 
 		// The class table stays on the stack until EndClass; it is also the metatable of the
-		// class's objects, reachable from Lua at the type's full name (Pathfinding.RecastGraph).
+		// class's objects, reachable from Lua at the type's full name (Pathfinding.RecastGraph),
+		// where it gives the static members, and typeof(table) gives the type.
 		public void BeginClass(Type t, Type baseType)
 		{
 			CheckOpen();
@@ -375,14 +385,16 @@ namespace LuaInterface
 				main.PushNil();
 			else
 				main.PushString(baseType.FullName.Replace('+', '.'));
-			main.Call(2, 1);
+			PushObject(main, t);
+			main.Call(3, 1);
 			currentClass = t;
 		}
 
 		public void RegFunction(string name, LuaCSFunction func)
 		{
+			main.PushString(name);
 			PushFunction(main, func);
-			main.SetField(-2, name);
+			main.RawSet(-3);
 		}
 
 		public void RegVar(string name, LuaCSFunction get, LuaCSFunction set)
@@ -400,8 +412,9 @@ namespace LuaInterface
 
 		public void RegConstant(string name, double d)
 		{
+			main.PushString(name);
 			main.PushNumber(d);
-			main.SetField(-2, name);
+			main.RawSet(-3);
 		}
 
 		public void EndClass()

@@ -1,6 +1,7 @@
 // Stand-in for ToLua's ToLua, TypeChecker and LuaOut<T>: the stack helpers the generated wraps call
-// and the conversion of values between C# and Lua. Numbers come to C# as double; Vector3 and Bounds
-// travel as tables ({x, y, z} and {center, size}); other C# objects as userdata.
+// and the conversion of values between C# and Lua. Numbers come to C# as double and enums go to Lua
+// as numbers; Vector3, Vector2, Color and Bounds travel as tables ({x, y, z}, {x, y}, {r, g, b, a}
+// and {center, size}); other C# objects as userdata.
 using System;
 using KeraLua;
 using UnityEngine;
@@ -41,8 +42,17 @@ namespace LuaInterface
 				case Vector3 v:
 					PushVector3(l, v);
 					break;
+				case Vector2 v:
+					PushFields(l, "xy", v.x, v.y);
+					break;
+				case Color c:
+					PushFields(l, "rgba", c.r, c.g, c.b, c.a);
+					break;
 				case Bounds bounds:
 					PushBounds(l, bounds);
+					break;
+				case Enum e:
+					l.PushInteger(Convert.ToInt64(e));
 					break;
 				default:
 					LuaState.Get(l.Handle).PushObject(l, o);
@@ -93,6 +103,32 @@ namespace LuaInterface
 			throw LuaDLL.ArgError(l, pos, type.FullName);
 		}
 
+		// A table with numbers at x, y and z is a Vector3.
+		public static object ToVarObject(IntPtr L, int pos)
+		{
+			Lua l = LuaDLL.Api(L);
+			if (l.Type(pos) != LuaType.Table)
+				return ToAny(l, pos);
+			pos = l.AbsIndex(pos);
+			foreach (string k in new[] { "x", "y", "z" })
+			{
+				l.PushString(k);
+				bool number = l.RawGet(pos) == LuaType.Number;
+				l.Pop(1);
+				if (!number)
+					return ToAny(l, pos);
+			}
+			return ReadVector3(l, pos);
+		}
+
+		public static byte[] CheckByteBuffer(IntPtr L, int pos)
+		{
+			Lua l = LuaDLL.Api(L);
+			if (l.Type(pos) != LuaType.String)
+				throw LuaDLL.ArgError(l, pos, "string");
+			return l.ToBuffer(pos);
+		}
+
 		public static LuaFunction ToLuaFunction(IntPtr L, int pos) => ToAny(LuaDLL.Api(L), pos) as LuaFunction;
 
 		public static T[] CheckObjectArray<T>(IntPtr L, int pos) => CheckArray<T>(L, pos, o => (T)o);
@@ -131,6 +167,18 @@ namespace LuaInterface
 
 		public static void Push(IntPtr L, Vector3 v) => PushVector3(LuaDLL.Api(L), v);
 		public static Vector3 ToVector3(IntPtr L, int pos) => ReadVector3(LuaDLL.Api(L), pos);
+
+		public static Vector2 ToVector2(IntPtr L, int pos)
+		{
+			float[] f = ReadFields(LuaDLL.Api(L), pos, "xy", "Vector2");
+			return new Vector2(f[0], f[1]);
+		}
+
+		public static Color ToColor(IntPtr L, int pos)
+		{
+			float[] f = ReadFields(LuaDLL.Api(L), pos, "rgba", "Color");
+			return new Color(f[0], f[1], f[2], f[3]);
+		}
 		public static void Push(IntPtr L, Bounds b) => PushBounds(LuaDLL.Api(L), b);
 
 		public static Bounds ToBounds(IntPtr L, int pos)
@@ -150,13 +198,15 @@ namespace LuaInterface
 			return 1;
 		}
 
-		static void PushVector3(Lua l, Vector3 v)
+		static void PushVector3(Lua l, Vector3 v) => PushFields(l, "xyz", v.x, v.y, v.z);
+
+		static void PushFields(Lua l, string keys, params float[] values)
 		{
-			l.CreateTable(0, 3);
-			foreach (var (k, f) in new[] { ("x", v.x), ("y", v.y), ("z", v.z) })
+			l.CreateTable(0, values.Length);
+			for (int i = 0; i < values.Length; i++)
 			{
-				l.PushNumber(f);
-				l.SetField(-2, k);
+				l.PushNumber(values[i]);
+				l.SetField(-2, keys.Substring(i, 1));
 			}
 		}
 
@@ -171,18 +221,24 @@ namespace LuaInterface
 
 		static Vector3 ReadVector3(Lua l, int pos)
 		{
+			float[] v = ReadFields(l, pos, "xyz", "Vector3");
+			return new Vector3(v[0], v[1], v[2]);
+		}
+
+		static float[] ReadFields(Lua l, int pos, string keys, string type)
+		{
 			if (l.Type(pos) != LuaType.Table)
-				throw LuaDLL.ArgError(l, pos, "Vector3");
+				throw LuaDLL.ArgError(l, pos, type);
 			pos = l.AbsIndex(pos);
-			var v = new float[3];
-			for (int i = 0; i < 3; i++)
+			var v = new float[keys.Length];
+			for (int i = 0; i < v.Length; i++)
 			{
-				l.PushString("xyz".Substring(i, 1));
+				l.PushString(keys.Substring(i, 1));
 				l.RawGet(pos);
 				v[i] = (float)l.ToNumber(-1);
 				l.Pop(1);
 			}
-			return new Vector3(v[0], v[1], v[2]);
+			return v;
 		}
 
 		static Vector3 SubVector3(Lua l, int table, string key)
