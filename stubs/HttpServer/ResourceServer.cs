@@ -1,7 +1,8 @@
 // Stand-in for the game's resource server and web API: a small HTTP/1.1 server on 127.0.0.1:80.
 // GET serves files from Root (query ignored, 404 when missing); POST answers a form
 // (application/x-www-form-urlencoded) with its fields as a JSON object and echoes any other body.
-// Every response is sent with Content-Length and Connection: close.
+// Every response is sent with Content-Length and Connection: close. Each connection is served on
+// its own thread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,7 +45,7 @@ namespace HttpServer
 				TcpClient client;
 				try { client = l.AcceptTcpClient(); }
 				catch (Exception) { return; }	// stopped
-				ThreadPool.QueueUserWorkItem(_ => Serve(client));
+				new Thread(() => Serve(client)) { IsBackground = true }.Start();
 			}
 		}
 
