@@ -58,7 +58,7 @@ public class ModelTests : EngineTest
 		Assert.Equal(new[] { At(1f), At(2f), At(4f), At(9f) }, dest.bindposes);
 		Assert.Equal(9, dest.normals.Length);
 		Assert.Equal(Vector3.zero, dest.bounds.min);
-		Assert.Equal(new Vector3(5f, 3f, 3f), dest.bounds.max);
+		Assert.Equal(new Vector3(6f, 3f, 3f), dest.bounds.max);
 		Assert.Equal(new Vector3(-0.5f, 0f, -0.5f), combined.localBound.min);
 		Assert.Equal(new Vector3(0.5f, 2.5f, 0.5f), combined.localBound.max);
 

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Mesh, BoneWeight and SkeletonBone: mesh data held on the CPU. As in Unity,
 // each array property hands out and takes a copy, an unset channel reads as an empty array, a
 // channel whose length is not the vertex count and triangles past the vertex count are refused
-// with an error.
+// with an error; assigning triangles recalculates the bounds from the vertices.
 using System;
 
 namespace UnityEngine
@@ -52,7 +52,12 @@ namespace UnityEngine
 				if (value != null && Array.Exists(value, i => i < 0 || i >= vertexCount))
 					Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices.");
 				else
+				{
 					m_Triangles = Copy(value);
+					Bounds b = new Bounds(vertexCount > 0 ? m_Vertices[0] : Vector3.zero, Vector3.zero);
+					foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
+					bounds = b;
+				}
 			}
 		}
 
