@@ -417,7 +417,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 		parent.sizeDelta = new Vector2(400f, 300f);
 		Text label = AddChild<Text>(parent.gameObject, "Label");
 		label.fontSize = 20;
-		label.text = "abcd";
+		label.text = "<color=#ffcc00>abcd</color>";
 		label.rectTransform.anchoredPosition = new Vector2(10f, 20f);
 		UITextAnchor anchor = AddChild<UITextAnchor>(parent.gameObject, "Back");
 		anchor.target = label;

@@ -1,7 +1,8 @@
 // Stand-in for Unity's UnityEngine.UI graphics: Graphic (marked dirty, rebuilt at the end of the
 // frame through OnPopulateMesh), Text (one quad per character, fontSize/2 wide and fontSize high,
-// lines on '\n', a <quad size=N .../> tag an N by N quad on its first character; its preferred size
-// is that layout's extent) and Slider (value clamped to 0..1).
+// lines on '\n', a <quad size=N .../> tag an N by N quad on its first character, the rich-text tags
+// <color>, <b>, <i>, <size> no room, as with supportRichText on; its preferred size is that layout's
+// extent) and Slider (value clamped to 0..1).
 using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 
@@ -45,6 +46,7 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic, ILayoutElement
 	{
 		static readonly Regex QuadSize = new Regex(@"^<quad[^>]*? size=(\d*\.?\d+)[^>]*>");
+		static readonly Regex RichTag = new Regex(@"^</?(color|b|i|size)(=[^>]*)?>");
 		string content = string.Empty;
 
 		public virtual string text { get { return content; } set { content = value ?? string.Empty; SetVerticesDirty(); } }
@@ -66,11 +68,13 @@ namespace UnityEngine.UI
 					continue;
 				}
 				Match quad = content[i] == '<' ? QuadSize.Match(content.Substring(i)) : Match.Empty;
-				float w = quad.Success ? float.Parse(quad.Groups[1].Value) : fontSize * 0.5f;
-				quads[i] = new Rect(x, y - (quad.Success ? w : fontSize), w, quad.Success ? w : fontSize);
+				Match tag = content[i] == '<' ? RichTag.Match(content.Substring(i)) : Match.Empty;
+				float w = quad.Success ? float.Parse(quad.Groups[1].Value) : tag.Success ? 0f : fontSize * 0.5f;
+				float h = quad.Success || tag.Success ? w : fontSize;
+				quads[i] = new Rect(x, y - h, w, h);
 				x += w;
 				// The rest of the tag takes no room.
-				for (int end = i + quad.Length - 1; i < end; ) quads[++i] = new Rect(x, y, 0f, 0f);
+				for (int end = i + quad.Length + tag.Length - 1; i < end; ) quads[++i] = new Rect(x, y, 0f, 0f);
 			}
 			return quads;
 		}
