@@ -256,7 +256,7 @@ public class ModelTests : EngineTest
 		for (int i = 0; i < quads.Length; i++)
 		{
 			GameObject quad = new GameObject("quad" + i);
-			quad.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("UMAUtility/AtlasShaderNew"));
+			quad.AddComponent<MeshRenderer>().sharedMaterial = AtlasGenerator.packMaterial;
 			quad.SetActive(false);
 			quads[i] = quad.transform;
 		}

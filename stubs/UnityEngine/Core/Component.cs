@@ -46,8 +46,10 @@ namespace UnityEngine
 
 		internal virtual Component CopyComponent(GameObject owner)
 		{
-			Component copy = (Component)CopyObject();
+			// A new instance, as the engine makes: its field initializers run, then it takes the copied fields.
+			Component copy = (Component)Activator.CreateInstance(GetType(), true);
 			copy.attachedTo = owner;
+			CopyFieldsTo(copy);
 			return copy;
 		}
 	}

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Object: identity, names, Destroy (deferred to the end of the
-// frame or after a delay), Instantiate as a copy of the hierarchy, and the engine's null rule: a
+// frame or after a delay), Instantiate as a copy of the hierarchy (each component a new instance
+// taking the fields Unity serializes, a Material its own values), and the engine's null rule: a
 // destroyed object equals null and is false.
 using System;
 using System.Collections;
@@ -93,7 +94,7 @@ namespace UnityEngine
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
 			if (source == null)
 			{
-				Object copy = original.CopyObject();
+				Object copy = original is Material material ? new Material(material) : original.CopyObject();
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -129,7 +130,20 @@ namespace UnityEngine
 			return fieldCache[type] = list.ToArray();
 		}
 
-		/// <summary>Points references into the copied hierarchy at the copies and gives the copy its own events, as the engine does.</summary>
+		/// <summary>Gives a copy the engine stand-in's own state, run-time (readonly) tables aside, and of a
+		/// script the fields Unity serializes: public or [SerializeField], not [NonSerialized], of a type it serializes.</summary>
+		internal void CopyFieldsTo(Object copy)
+		{
+			foreach (FieldInfo field in FieldsOf(GetType()))
+			{
+				Type t = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? field.FieldType.GetGenericArguments()[0] : field.FieldType;
+				bool serialized = (field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && !field.IsDefined(typeof(NonSerializedAttribute), false)
+					&& (t.IsEnum || typeof(Object).IsAssignableFrom(t) || t != typeof(object) && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false));
+				if (!field.IsInitOnly && (field.DeclaringType.Assembly == typeof(Object).Assembly || serialized)) field.SetValue(copy, field.GetValue(this));
+			}
+		}
+
+		/// <summary>Points references into the copied hierarchy at the copies and gives the copy its own events, arrays and lists, as the engine does.</summary>
 		static void RemapReferences(Object copy, Dictionary<Object, Object> map)
 		{
 			if (copy is GameObject || copy is Transform) return;
@@ -146,14 +160,14 @@ namespace UnityEngine
 					// Listeners added at run time are not part of the copy.
 					field.SetValue(copy, Activator.CreateInstance(value.GetType()));
 				}
-				else if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
+				else if (value is Array array && array.Rank == 1)
 				{
 					Array fresh = (Array)array.Clone();
 					for (int i = 0; i < fresh.Length; i++)
 						if (fresh.GetValue(i) is Object e && map.TryGetValue(e, out target)) fresh.SetValue(target, i);
 					field.SetValue(copy, fresh);
 				}
-				else if (value is IList list && !(value is Array) && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
+				else if (value is IList list && !(value is Array) && value.GetType().IsGenericType)
 				{
 					IList fresh = (IList)Activator.CreateInstance(value.GetType());
 					foreach (object e in list) fresh.Add(e is Object eo && map.TryGetValue(eo, out target) ? target : e);
