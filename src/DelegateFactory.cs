@@ -39,10 +39,8 @@ public static class DelegateFactory
 			// A bool result is Lua's truth: anything but nil and false.
 			if (returnType == typeof(bool))
 				return o != null && !false.Equals(o);
-			if (o is double d && returnType.IsEnum)
-				return Enum.ToObject(returnType, (long)d);
-			if (o is double n && returnType.IsPrimitive)
-				return Convert.ChangeType(n, returnType);
+			if (o is double d && (returnType.IsEnum || returnType.IsPrimitive))
+				return LuaBinder.FromNumber(d, returnType);
 			return o == null && returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : o;
 		}
 	}

@@ -106,7 +106,7 @@ public static class LuaBinder
 			{
 				Array rest = Array.CreateInstance(ps[i].ParameterType.GetElementType(), Math.Max(0, n - pos + 1));
 				for (int k = 0; k < rest.Length; k++)
-					rest.SetValue(ToType(L, pos + k, rest.GetType().GetElementType()), k);
+					rest.SetValue(ToType(L, pos + k, ps[i].ParameterType.GetElementType()), k);
 				args[i] = rest;
 			}
 			else
@@ -193,6 +193,14 @@ public static class LuaBinder
 		return -1;
 	}
 
+	// A Lua number as a t: an enum, a whole number type truncated, an object or a float type as it is.
+	internal static object FromNumber(double d, Type t)
+	{
+		if (t.IsEnum)
+			return Enum.ToObject(t, (long)d);
+		return t == typeof(object) ? d : Convert.ChangeType(t == typeof(float) || t == typeof(double) ? d : Math.Truncate(d), t);
+	}
+
 	// The Lua value at pos as a t, once Score has found that it fits.
 	static object ToType(IntPtr L, int pos, Type t)
 	{
@@ -201,10 +209,7 @@ public static class LuaBinder
 		switch (LuaDLL.lua_type(L, pos))
 		{
 			case LuaTypes.LUA_TNUMBER:
-				double d = LuaDLL.lua_tonumber(L, pos);
-				if (t.IsEnum)
-					return Enum.ToObject(t, (long)d);
-				return t == typeof(object) ? d : Convert.ChangeType(t == typeof(float) || t == typeof(double) ? d : Math.Truncate(d), t);
+				return FromNumber(LuaDLL.lua_tonumber(L, pos), t);
 			case LuaTypes.LUA_TSTRING:
 				return t == typeof(byte[]) ? ToLua.CheckByteBuffer(L, pos) : ToLua.ToObject(L, pos);
 			case LuaTypes.LUA_TFUNCTION:
