@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -9,7 +10,8 @@ using UnityEngine;
 /// <summary>
 /// Registers the project's Lua wraps with a LuaState: the RecastGraph wrap and, in place of the
 /// generated wraps the project lacks, one registration by reflection of the game's public types,
-/// GameObject and the components, BinaryReader and arrays (their elements from index 0, and Length).
+/// the engine objects (assets, GameObject, components) of the engine and plug-ins, Path, List&lt;Vector3&gt;,
+/// DateTime, BinaryReader and arrays (list and array elements from index 0).
 /// Overloads are picked by the count and types of the Lua arguments.
 /// </summary>
 public static class LuaBinder
@@ -24,10 +26,12 @@ public static class LuaBinder
 		L.EndModule();
 		L.EndModule();
 
-		List<Type> types = typeof(LuaBinder).Assembly.GetExportedTypes().Where(t => !t.IsInterface && !t.IsGenericTypeDefinition).ToList();
-		types.AddRange(typeof(GameObject).Assembly.GetExportedTypes().Where(t => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)));
-		types.Add(typeof(BinaryReader));
-		types.Add(typeof(Array));
+		Assembly game = typeof(LuaBinder).Assembly;
+		List<Type> types = game.GetExportedTypes().Where(t => !t.IsInterface && !t.IsGenericTypeDefinition).ToList();
+		// The engine objects of the engine and plug-ins the game uses: assets, GameObject, components.
+		foreach (AssemblyName used in game.GetReferencedAssemblies())
+			types.AddRange(Assembly.Load(used).GetExportedTypes().Where(t => typeof(UnityEngine.Object).IsAssignableFrom(t)));
+		types.AddRange(new[] { typeof(Pathfinding.Path), typeof(List<Vector3>), typeof(DateTime), typeof(BinaryReader), typeof(Array) });
 		foreach (Type t in types)
 			Register(L, t, types);
 	}
@@ -55,8 +59,8 @@ public static class LuaBinder
 			MethodInfo get = p.GetGetMethod(), set = p.GetSetMethod();
 			L.RegVar(p.Name, get == null ? null : l => Get(l, get.IsStatic, t, o => Invoke(get, o, null)), set == null ? null : l => Set(l, set.IsStatic, t, p.PropertyType, (o, v) => Invoke(set, o, new[] { v })));
 		}
-		if (t == typeof(Array))
-			L.RegFunction(".geti", l => Get(l, false, t, o => ((Array)o).GetValue((int)LuaDLL.luaL_checknumber(l, 2))));
+		if (typeof(IList).IsAssignableFrom(t))
+			L.RegFunction(".geti", l => Get(l, false, t, o => ((IList)o)[(int)LuaDLL.luaL_checknumber(l, 2)]));
 		L.EndClass();
 	}
 
@@ -185,7 +189,7 @@ public static class LuaBinder
 			case LuaTypes.LUA_TFUNCTION:
 				return t == typeof(LuaFunction) ? 2 : typeof(Delegate).IsAssignableFrom(t) || t == typeof(object) ? 1 : -1;
 			case LuaTypes.LUA_TTABLE:
-				return t == typeof(LuaTable) || t == typeof(Vector3) || t == typeof(Vector2) || t == typeof(Color) || t.IsArray ? 2 : t == typeof(object) ? 1 : -1;
+				return t == typeof(LuaTable) || t == typeof(Vector3) || t == typeof(Vector2) || t == typeof(Color) || t == typeof(Quaternion) || t.IsArray ? 2 : t == typeof(object) ? 1 : -1;
 			case LuaTypes.LUA_TUSERDATA:
 				object o = ToLua.ToObject(L, pos);
 				return o == null || !t.IsInstanceOfType(o) ? -1 : o.GetType() == t ? 2 : 1;
@@ -221,6 +225,8 @@ public static class LuaBinder
 					return ToLua.ToColor(L, pos);
 				if (t == typeof(Vector3))
 					return ToLua.ToVector3(L, pos);
+				if (t == typeof(Quaternion))
+					return ToLua.ToQuaternion(L, pos);
 				if (t.IsArray)
 				{
 					Type e = t.GetElementType();

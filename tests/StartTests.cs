@@ -150,11 +150,13 @@ public class StartTests : EngineTest
 	{
 		MemoryStream items = new MemoryStream();
 		new BinaryWriter(items).Write("sword");
-		EngineHost.PlaceResource("Data/Items", new TextAsset(items.ToArray()));
+		EngineHost.PlaceResource("Data/Items", new TextAsset(items.ToArray()) { name = "Items" });
 		StartGame(new Dictionary<string, string> { { "Logic/LuaArtifact.lua", @"
 			money = LuaHelper.GetMoneyString(1234567)
 			CGNetwork.onCommand = function(main, sub, packet) command = string.format('%d/%d:%d', main, sub, packet:ReadInt32()) end
 			CGResource.ResourcesLoadData('Data/Items', function(reader) item = reader:ReadString() end)
+			local path = LuaHelper.GetEmptyPath() path:Add({ x = 1, y = 2, z = 3 }) count = path.Count
+			asset, day = CGResource.ResourcesLoad('Data/Items').name, LuaHelper.DayOfWeek(System.DateTime.New(2024, 2, 29))
 			local listener = UnityEngine.GameObject.New('Npc'):AddComponent(typeof(LuaEventListener))
 			listener.self = { id = 'npc' }
 			listener:AddListener('Buy', function(self) bought = self.id end)
@@ -166,7 +168,7 @@ public class StartTests : EngineTest
 		CGNetwork.onCommand(1, 2, packet);
 		CGNetwork.onCommand = null;
 
-		Assert.Equal(new object[] { "1,234,567", "1/2:300", "sword", "npc", true }, Lua.DoString("return money, command, item, bought, wrong"));
+		Assert.Equal(new object[] { "1,234,567", "1/2:300", "sword", "npc", true, 1.0, "Items", 4.0 }, Lua.DoString("return money, command, item, bought, wrong, count, asset, day"));
 	}
 
 	[Fact]

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using KeraLua;
@@ -380,14 +381,23 @@ namespace LuaInterface
 		{
 			CheckOpen();
 			PushTool(main, "class");
-			main.PushString(t.FullName.Replace('+', '.'));
+			main.PushString(ClassName(t));
 			if (baseType == null)
 				main.PushNil();
 			else
-				main.PushString(baseType.FullName.Replace('+', '.'));
+				main.PushString(ClassName(baseType));
 			PushObject(main, t);
 			main.Call(3, 1);
 			currentClass = t;
+		}
+
+		// A generic type's table is named after its arguments, as System.Collections.Generic.List_UnityEngine_Vector3.
+		static string ClassName(Type t)
+		{
+			if (!t.IsGenericType)
+				return t.FullName.Replace('+', '.');
+			string name = t.GetGenericTypeDefinition().FullName.Replace('+', '.');
+			return name.Substring(0, name.IndexOf('`')) + string.Concat(t.GetGenericArguments().Select(a => "_" + ClassName(a).Replace('.', '_')));
 		}
 
 		public void RegFunction(string name, LuaCSFunction func)

@@ -1,7 +1,7 @@
 // Stand-in for ToLua's ToLua, TypeChecker and LuaOut<T>: the stack helpers the generated wraps call
 // and the conversion of values between C# and Lua. Numbers come to C# as double and enums go to Lua
-// as numbers; Vector3, Vector2, Color and Bounds travel as tables ({x, y, z}, {x, y}, {r, g, b, a}
-// and {center, size}); other C# objects as userdata.
+// as numbers; Vector3, Vector2, Color, Quaternion and Bounds travel as tables ({x, y, z}, {x, y},
+// {r, g, b, a}, {x, y, z, w} and {center, size}); other C# objects as userdata.
 using System;
 using KeraLua;
 using UnityEngine;
@@ -47,6 +47,9 @@ namespace LuaInterface
 					break;
 				case Color c:
 					PushFields(l, "rgba", c.r, c.g, c.b, c.a);
+					break;
+				case Quaternion q:
+					PushFields(l, "xyzw", q.x, q.y, q.z, q.w);
 					break;
 				case Bounds bounds:
 					PushBounds(l, bounds);
@@ -179,6 +182,13 @@ namespace LuaInterface
 			float[] f = ReadFields(LuaDLL.Api(L), pos, "rgba", "Color");
 			return new Color(f[0], f[1], f[2], f[3]);
 		}
+
+		public static Quaternion ToQuaternion(IntPtr L, int pos)
+		{
+			float[] f = ReadFields(LuaDLL.Api(L), pos, "xyzw", "Quaternion");
+			return new Quaternion(f[0], f[1], f[2], f[3]);
+		}
+
 		public static void Push(IntPtr L, Bounds b) => PushBounds(LuaDLL.Api(L), b);
 
 		public static Bounds ToBounds(IntPtr L, int pos)
