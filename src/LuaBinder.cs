@@ -18,6 +18,15 @@ public static class LuaBinder
 {
 	const BindingFlags Members = BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.FlattenHierarchy;
 
+	// The value types that travel as tables, with what reads each from one.
+	static readonly Dictionary<Type, Func<IntPtr, int, object>> tableValues = new Dictionary<Type, Func<IntPtr, int, object>>
+	{
+		{ typeof(Vector2), (L, pos) => ToLua.ToVector2(L, pos) },
+		{ typeof(Vector3), (L, pos) => ToLua.ToVector3(L, pos) },
+		{ typeof(Color), (L, pos) => ToLua.ToColor(L, pos) },
+		{ typeof(Quaternion), (L, pos) => ToLua.ToQuaternion(L, pos) },
+	};
+
 	public static void Bind(LuaState L)
 	{
 		L.BeginModule(null);
@@ -189,7 +198,7 @@ public static class LuaBinder
 			case LuaTypes.LUA_TFUNCTION:
 				return t == typeof(LuaFunction) ? 2 : typeof(Delegate).IsAssignableFrom(t) || t == typeof(object) ? 1 : -1;
 			case LuaTypes.LUA_TTABLE:
-				return t == typeof(LuaTable) || t == typeof(Vector3) || t == typeof(Vector2) || t == typeof(Color) || t == typeof(Quaternion) || t.IsArray ? 2 : t == typeof(object) ? 1 : -1;
+				return t == typeof(LuaTable) || tableValues.ContainsKey(t) || t.IsArray ? 2 : t == typeof(object) ? 1 : -1;
 			case LuaTypes.LUA_TUSERDATA:
 				object o = ToLua.ToObject(L, pos);
 				return o == null || !t.IsInstanceOfType(o) ? -1 : o.GetType() == t ? 2 : 1;
@@ -219,14 +228,8 @@ public static class LuaBinder
 			case LuaTypes.LUA_TFUNCTION:
 				return typeof(Delegate).IsAssignableFrom(t) ? DelegateFactory.CreateDelegate(t, ToLua.ToLuaFunction(L, pos)) : ToLua.ToObject(L, pos);
 			case LuaTypes.LUA_TTABLE:
-				if (t == typeof(Vector2))
-					return ToLua.ToVector2(L, pos);
-				if (t == typeof(Color))
-					return ToLua.ToColor(L, pos);
-				if (t == typeof(Vector3))
-					return ToLua.ToVector3(L, pos);
-				if (t == typeof(Quaternion))
-					return ToLua.ToQuaternion(L, pos);
+				if (tableValues.TryGetValue(t, out Func<IntPtr, int, object> fromTable))
+					return fromTable(L, pos);
 				if (t.IsArray)
 				{
 					Type e = t.GetElementType();
