@@ -287,6 +287,7 @@ public class CGResource : MonoBehaviour
             {
                 luaCallback.Call(false, luaLoginFunc);
             }
+            www.Dispose();
             yield break;
         }
 
@@ -653,10 +654,13 @@ public class CGResource : MonoBehaviour
 
         if (!string.IsNullOrEmpty(www.error))
         {
+            www.Dispose();
             return string.Empty;
         }
 
-        return www.text;
+        string text = www.text;
+        www.Dispose();
+        return text;
     }
 
     public static string SendRecipt(string site, byte[] parameter)
@@ -669,10 +673,13 @@ public class CGResource : MonoBehaviour
 
         if (!string.IsNullOrEmpty(www.error))
         {
+            www.Dispose();
             return string.Empty;
         }
 
-        return www.text;
+        string text = www.text;
+        www.Dispose();
+        return text;
     }
 
     public static string ReadText(string fileName)
@@ -1036,6 +1043,11 @@ public class CGResource : MonoBehaviour
         else
         {
             UnityEngine.Debug.LogErrorFormat("Assets & bundleContainer.bundles not find {0}", assetName);
+            AssetRequestInfo assetRequest;
+            if (assetRequests.TryGetValue(assetName, out assetRequest))
+            {
+                assetRequest.state = ELoadState.Loaded;
+            }
         }
 
     }
@@ -1236,7 +1248,7 @@ public class CGResource : MonoBehaviour
             {
                 if (sw.Elapsed.TotalSeconds > 30)
                 {
-                    Debugger.LogErrorFormat("ReLoad {0}" + www.url, sw.ToString());
+                    Debugger.LogErrorFormat("ReLoad {0} {1}", sw.Elapsed, www.url);
                     sw.Stop();
 
                     www.Dispose();
@@ -1254,13 +1266,13 @@ public class CGResource : MonoBehaviour
 
         Debugger.Log("Load complete" + downloadPathGetter(downloadPackageListFileName));
 
-        if (string.IsNullOrEmpty(www.error)) {
+        if (www != null && string.IsNullOrEmpty(www.error)) {
             downloadBundleContainer = JsonConvert.DeserializeObject<BundleContainer>(www.text);
-		} else {
+		} else if (www != null) {
             Debugger.LogError (www.url + " : " + www.error);
         }
 
-		www.Dispose ();
+		if (www != null) www.Dispose ();
 		www = null;
         
         if (downloadBundleContainer == null || downloadBundleContainer.bundles.Count == 0)
@@ -1379,7 +1391,7 @@ public class CGResource : MonoBehaviour
             {
                 if (sw.Elapsed.TotalSeconds > 30)
                 {
-                    Debugger.LogErrorFormat("ReLoad {0}" + info.www.url, sw.ToString());
+                    Debugger.LogErrorFormat("ReLoad {0} {1}", sw.Elapsed, info.www.url);
                     sw.Stop();
 
                     info.www.Dispose();
@@ -1429,11 +1441,11 @@ public class CGResource : MonoBehaviour
             downloadbundleContainer = JsonConvert.DeserializeObject<BundleContainer>(www.text);
             Debugger.LogFormat("{0} file is  DeserializeObject complete", "ResourceList");
         }
-        else
+        else if (www != null)
         {
             Debugger.LogError(www.url + " : " + www.error);
         }
-        www.Dispose();
+        if (www != null) www.Dispose();
         www = null;
 
         if (bundleContainer == null)
@@ -1462,10 +1474,12 @@ public class CGResource : MonoBehaviour
                 downloadbundleContainer_sub = JsonConvert.DeserializeObject<BundleContainer>(www.text);
                 Debugger.LogFormat("{0} file is  DeserializeObject complete", sub_file);
             }
-            else
+            else if (www != null)
             {
                 Debugger.LogError(www.url + " : " + www.error);
             }
+            if (www != null) www.Dispose();
+            www = null;
 
         }
         if (downloadbundleContainer_sub == null)
@@ -1693,7 +1707,7 @@ public class CGResource : MonoBehaviour
         www.Dispose();
         www = null;
 
-        if (downloadbundleContainer == null || bundleContainer == null || bundleContainer.bundles.Count == 0)
+        if (downloadbundleContainer == null || downloadbundleContainer.bundles.Count == 0)
         {
             Debugger.LogError("Load Resources List Empty !!");
             state = EState.LoadCheckError;

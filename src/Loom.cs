@@ -11,7 +11,7 @@ public class Loom : MonoBehaviour
 	private static Loom current = null;
 	private static List<Action> actions = new List<Action>();
 
-	private static void Initialize()
+	public static void Initialize()
 	{
 		if (current == null)
 		{

@@ -73,15 +73,15 @@ public class LuaLocalizer : MonoBehaviour
     {
         Debug.LogWarning("※ ListPath : " + iPath);
 
-        WWW www = new WWW(iPath);
+        WWW www = new WWW(iPath.Contains("://") ? iPath : "file://" + iPath);
 
         yield return www;
 
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.LogError("※ 取 LuaScriptPathList.txt 錯誤, www.Error : " + www.error);
-            // When the list cannot be read, LuaFilePathList stays null and the foreach in
-            // CopyProcess throws.
+            // When the list cannot be read, nothing is copied and CopyProcess still calls back.
+            LuaFilePathList = new string[0];
             yield break;
         }
 
@@ -104,7 +104,7 @@ public class LuaLocalizer : MonoBehaviour
         iSAPath = iSAPath.Replace("\\", "/");
         Debug.LogWarning("※ LuaFilePath : " + iSAPath);
 
-        WWW www = new WWW(iSAPath);
+        WWW www = new WWW(iSAPath.Contains("://") ? iSAPath : "file://" + iSAPath);
 
         yield return www;
 

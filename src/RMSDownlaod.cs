@@ -48,6 +48,8 @@ public static class RMSDownlaod
         RMSWebLoad.downloadedSize -= requestState.downloadedSize;
         requestState.downloadedSize = 0;
         requestState.error_count += 1;
+        if (requestState.response != null)
+          requestState.response.Close();
         Debug.LogErrorFormat("Download again !! {0}", requestState.savePath);
         RMSDownlaod.Download(requestState);
       }
@@ -88,10 +90,14 @@ public static class RMSDownlaod
       {
         Debug.Log("Download Done : " + requestState.bundleInfo.name);
         requestState.Clear();
-        RMSWebLoad.totalDecompressCount += 1;
-        RMSWebLoad.decompressQueue.Enqueue(requestState);
+        // The shared list and queue change only on the main thread, which polls them.
+        Loom.QueueOnMainThread(() =>
+        {
+          RMSWebLoad.totalDecompressCount += 1;
+          RMSWebLoad.decompressQueue.Enqueue(requestState);
 
-        RMSWebLoad.downloadList.Remove(requestState);
+          RMSWebLoad.downloadList.Remove(requestState);
+        });
       }
     }
     catch (Exception e)
@@ -104,20 +110,30 @@ public static class RMSDownlaod
   {
     if (requestState.saveFileStream == null)
       requestState.saveFileStream = new FileStream(requestState.savePath, FileMode.Create);
+    // A retry asks again from downloadedSize, so the file keeps only the bytes before it.
+    requestState.saveFileStream.SetLength(requestState.downloadedSize);
 
     Loom.RunAsync(() =>
     {
       // try to download successfully. infinity.
       while (true)
       {
-        requestState.request = WebRequest.Create(new Uri(requestState.loadPath));
-        var downloadLength = requestState.downloadedSize;
-        // Asks the server for the bytes from downloadedSize onward.
-        requestState.request.Headers.Add("Range", "bytes=" + downloadLength + "-");
-        requestState.response = requestState.request.GetResponse();
+        try
+        {
+          requestState.request = WebRequest.Create(new Uri(requestState.loadPath));
+          var downloadLength = requestState.downloadedSize;
+          // Asks the server for the bytes from downloadedSize onward.
+          ((HttpWebRequest)requestState.request).AddRange(downloadLength);
+          requestState.response = requestState.request.GetResponse();
 
-        // Initiate a new async operation to read the first chunk of data from the response data stream.
-        requestState.responseStream = requestState.response.GetResponseStream();
+          // Initiate a new async operation to read the first chunk of data from the response data stream.
+          requestState.responseStream = requestState.response.GetResponseStream();
+        }
+        catch (Exception e)
+        {
+          RunErrorFail(requestState, e);
+          break;
+        }
         // This handler takes the first chunk only. Later chunks go through OnRead, which repeats
         // the same steps.
         requestState.responseStream.BeginRead(requestState.readBuffer, 0, requestState.readBuffer.Length, ar =>
@@ -145,10 +161,13 @@ public static class RMSDownlaod
              {
                Debug.Log("Download Done : " + requestState.bundleInfo.name);
                requestState.Clear();
-               RMSWebLoad.totalDecompressCount += 1;
-               RMSWebLoad.decompressQueue.Enqueue(requestState);
+               Loom.QueueOnMainThread(() =>
+               {
+                 RMSWebLoad.totalDecompressCount += 1;
+                 RMSWebLoad.decompressQueue.Enqueue(requestState);
 
-               RMSWebLoad.downloadList.Remove(requestState);
+                 RMSWebLoad.downloadList.Remove(requestState);
+               });
              }
            }
            catch (Exception e)

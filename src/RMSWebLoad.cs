@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
@@ -162,6 +163,7 @@ public static class RMSWebLoad
         if (decompressCoroutine != null)
         {
             decompressCoroutine.Stop();
+            decompressCoroutine = null;
         }
 
         totalDecompressCount = 0;
@@ -201,7 +203,8 @@ public static class RMSWebLoad
         RequestState requestState = new RequestState(bundleInfo, savePath, isPackage, callback);
         downloadList.Add(requestState);
         // The response and reads are handled asynchronously, first by OnResponse and then by
-        // OnRead.
+        // OnRead, which hands the finished entry back through Loom.
+        Loom.Initialize();
         requestState.request = WebRequest.Create(loadPath);
         requestState.request.BeginGetResponse(OnResponse, requestState);
     }
@@ -270,7 +273,7 @@ public static class RMSWebLoad
                     requestState.saveFileStream = new FileStream(requestState.savePath, FileMode.Create);
                 }
 
-                downloadedSize += read;
+                Interlocked.Add(ref downloadedSize, read);
                 requestState.saveFileStream.Write(requestState.readBuffer, 0, read);
 
                 requestState.responseStream.BeginRead(requestState.readBuffer, 0, BUFFER_SIZE, OnRead, requestState);
@@ -281,12 +284,16 @@ public static class RMSWebLoad
                 // Clear flushes and closes the save file before the entry is queued, so Decompress
                 // can open it.
                 requestState.Clear();
-                downloadList.Remove(requestState);
+                // The shared list and queue change only on the main thread, which polls them.
+                Loom.QueueOnMainThread(() =>
+                {
+                    downloadList.Remove(requestState);
 
-                // For downloads, totalDecompressCount grows only here at download end, not in
-                // Download.
-                totalDecompressCount++;
-                decompressQueue.Enqueue(requestState);
+                    // For downloads, totalDecompressCount grows only here at download end, not in
+                    // Download.
+                    totalDecompressCount++;
+                    decompressQueue.Enqueue(requestState);
+                });
             }
         }
         catch (Exception ex)
@@ -302,21 +309,35 @@ public static class RMSWebLoad
     /// <param name="requestState">"所使用的RequestState"</param>
     static IEnumerator Decompress(RequestState requestState)
     {
-        using (FileStream fileStream = new FileStream(requestState.savePath, FileMode.Open))
+        // A failure here ends the run through errorMsg; otherwise done would wait for this
+        // coroutine forever.
+        bool read = false;
+        try
         {
-            using (BinaryReader binaryReader = new BinaryReader(fileStream))
+            using (FileStream fileStream = new FileStream(requestState.savePath, FileMode.Open))
             {
-                if (requestState.isPackage)
+                using (BinaryReader binaryReader = new BinaryReader(fileStream))
                 {
-                    // The whole file is read into memory, and the (int) cast limits it to under 2
-                    // GB. Packages go through DataReadAndDecompress; other bundles are written to
-                    // their local resource path.
-                    yield return Coroutines.Start(CompressManager.DataReadAndDecompress(binaryReader.ReadBytes((int)fileStream.Length))).coroutine;
+                    if (requestState.isPackage)
+                    {
+                        // The whole file is read into memory, and the (int) cast limits it to under 2
+                        // GB. Packages go through DataReadAndDecompress; other bundles are written to
+                        // their local resource path.
+                        yield return Coroutines.Start(CompressManager.DataReadAndDecompress(binaryReader.ReadBytes((int)fileStream.Length))).coroutine;
+                    }
+                    else
+                    {
+                        yield return Coroutines.Start(CompressManager.Decompress(binaryReader.ReadBytes((int)fileStream.Length), CGResource.GetResourceLocalPath(requestState.bundleInfo.name + RMSGlobal.RESOURCES_EXTENSION))).coroutine;
+                    }
                 }
-                else
-                {
-                    yield return Coroutines.Start(CompressManager.Decompress(binaryReader.ReadBytes((int)fileStream.Length), CGResource.GetResourceLocalPath(requestState.bundleInfo.name + RMSGlobal.RESOURCES_EXTENSION))).coroutine;
-                }
+            }
+            read = true;
+        }
+        finally
+        {
+            if (!read)
+            {
+                errorMsg = "Decompress fail " + requestState.bundleInfo.name;
             }
         }
 
@@ -343,7 +364,7 @@ public static class RMSWebLoad
     /// <returns></returns>
     private static IEnumerator Decompress(string assetName)
     {
-        WWW www = new WWW(assetName);
+        WWW www = new WWW(assetName.Contains("://") ? assetName : "file://" + assetName);
         yield return www;
 
         if (string.IsNullOrEmpty(www.error))
@@ -354,9 +375,9 @@ public static class RMSWebLoad
         }
         else
         {
-            // A load error is only logged, not put into errorMsg; the entry still counts as
-            // decompressed.
+            // A load error ends the run through errorMsg, like a download error.
             Debug.LogErrorFormat("DecompressStreammingBundle Error : {0}", www.error);
+            errorMsg = www.error;
         }
         www.Dispose(); www = null;
 

@@ -27,6 +27,7 @@ public abstract class EngineTest : IDisposable
 		serverRoot = Directory.CreateDirectory(Path.Combine(root, "server")).FullName;
 		EngineHost.SetPaths(persistent, streaming);
 		Artifact.state = Artifact.EState.RMSInitializing;
+		RMSWebLoad.errorMsg = string.Empty;
 		Lua.luaMainScriptName = "LuaArtifact";
 		if (server == null)
 		{

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using LuaInterface;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -176,6 +179,7 @@ public class ResourceTests : EngineTest
 			CGResource.Load("Hero", "battle", (name, asset, args) => got.Add(name));
 			RunUntil(() => got.Count == 2);
 			Assert.Equal(1, Count("Load \"Hero\" From"));
+			CGResource.Load("Missing", "battle", (name, asset, args) => got.Add(name));
 			CGResource.Unload("battle");
 			EngineHost.RunFrames(2);
 			CGResource.Load("Hero", "battle", (name, asset, args) => got.Add(name));
@@ -191,6 +195,49 @@ public class ResourceTests : EngineTest
 		EngineHost.PlaceResource("UI/Logo", logo);
 		Assert.Same(logo, CGResource.ResourcesLoad("UI/Logo"));
 		Assert.Null(CGResource.ResourcesLoad("UI/Missing"));
+	}
+
+	[Fact]
+	public void FailedDownloadsRetryFromTheFirstByteThenEndInLoadDataError()
+	{
+		// The first answer breaks off after half the body; the retry gets it whole.
+		byte[] body = Compressed("bundle b " + new string('x', 4000));
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		new Thread(() =>
+		{
+			for (int i = 0; i < 2; i++)
+				using (TcpClient client = listener.AcceptTcpClient())
+				{
+					NetworkStream stream = client.GetStream();
+					StreamReader reader = new StreamReader(stream);
+					while (reader.ReadLine() != string.Empty) { }
+					byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+					stream.Write(head, 0, head.Length);
+					stream.Write(body, 0, i == 0 ? body.Length / 2 : body.Length);
+				}
+		}) { IsBackground = true }.Start();
+		RMSWebLoad.Download(Bundle("b", 1, body.Length), "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/b.unity3d", Path.Combine(persistent, "b.zfp"), false, null);
+		RunUntil(() => RMSWebLoad.done);
+		listener.Stop();
+		Assert.Equal("bundle b " + new string('x', 4000), Local("b.unity3d"));
+
+		// An empty answer leaves no file to decompress.
+		Serve("empty.unity3d", new byte[0]);
+		RMSWebLoad.Download_old(Bundle("empty", 1), "http://game.example/empty.unity3d", Path.Combine(persistent, "empty.zfp"), false, null);
+		RunUntil(() => RMSWebLoad.done);
+		Assert.Equal(CGResource.EState.LoadDataError, CGResource.state);
+
+		// A bundle the server lacks is asked for ten more times, then the load ends.
+		RMSWebLoad.errorMsg = string.Empty;
+		Install(Bundle("a", 1));
+		Serve(Server + "Resources/ResourceList.txt", List("7", Bundle("a", 1), Bundle("gone", 2, 10)));
+		int errors = 0, retries = Count("Download again !!");
+		CGResource.onLoadDataError = () => errors++;
+		CGResource.LoadAllAssets();
+		RunUntil(() => errors == 1);
+		CGResource.onLoadDataError = null;
+		Assert.Equal(retries + 10, Count("Download again !!"));
 	}
 
 	[Fact]
@@ -212,13 +259,16 @@ public class ResourceTests : EngineTest
 			check(2);
 			Serve(Server + "Resources/ResourceList.txt", List("7", Bundle("a", 1, 0, "Assets/UI/A.prefab"), Bundle("b", 1)));
 			check(3);
-			File.Delete(Path.Combine(serverRoot, Server + "Resources/ResourceList.txt"));
+			File.Delete(Path.Combine(persistent, "ResourceList.txt"));
 			check(4);
+			Assert.Equal(CGResource.EState.Normal, CGResource.state);
+			File.Delete(Path.Combine(serverRoot, Server + "Resources/ResourceList.txt"));
+			check(5);
 			Serve(Server + "Resources/ResourceList.txt", List("7", Bundle("a", 1, 0, "Assets/UI/A.prefab")));
 			Serve(Server + "BasePackage/BasePackageList.txt", List("", Bundle("base1", 9)));
-			check(5);
+			check(6);
 
-			Assert.Equal("true:login,false:login,false:login,false:login,false:login", (string)L.DoString("return table.concat(results, ',')")[0]);
+			Assert.Equal("true:login,false:login,false:login,false:login,false:login,false:login", (string)L.DoString("return table.concat(results, ',')")[0]);
 		}
 	}
 

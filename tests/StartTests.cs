@@ -188,5 +188,12 @@ public class StartTests : EngineTest
 		Assert.Equal("a", File.ReadAllText(Path.Combine(persistent, "Lua/a.lua")));
 		Assert.Equal("b", File.ReadAllText(Path.Combine(persistent, "Lua/sub/b.lua")));
 		Assert.False(File.Exists(Path.Combine(persistent, "Lua/old.lua")));
+
+		// Without a list nothing is copied, and the copy still calls back.
+		File.Delete(Path.Combine(streaming, "LuaScriptPathList.txt"));
+		done = false;
+		LuaLocalizer.CopyLuaFilesToPersistent(() => done = true);
+		RunUntil(() => done);
+		Assert.False(File.Exists(Path.Combine(persistent, "Lua/a.lua")));
 	}
 }
