@@ -89,7 +89,9 @@ public class IOC : MonoBehaviour {
             viewDistance = 100;
 
         // The culling group reads this static array by reference, so spheres written later count
-        // once the count is raised.
+        // once the count is raised. A group left by an earlier IOC is disposed first.
+        if (cullingGroup != null)
+            cullingGroup.Dispose();
         cullingGroup = new CullingGroup();
         cullingGroup.SetBoundingSpheres(boundingSpheres);
         cullingGroup.SetBoundingSphereCount(0);

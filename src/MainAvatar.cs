@@ -135,12 +135,12 @@ public class MainAvatar : ScriptableObject
     }
 
     /// <summary>
-    /// Runs only when boneInfo is null, so an already loaded table is never overwritten. Reads must
-    /// mirror Serialize field for field.
+    /// Runs only when boneInfo is null and a chunk is there, so an already loaded table is never
+    /// overwritten. Reads must mirror Serialize field for field.
     /// </summary>
     public void DeSerialize()
     {
-        if(boneInfo == null)
+        if(boneInfo == null && serializedChunk != null)
         {
             using (MemoryStream ms = new MemoryStream(serializedChunk))
             {
