@@ -24,7 +24,9 @@ public class CGRenderTexture : MonoBehaviour
     {
 		instance = this;
 
-		// Creating slot 0 at startup turns the template camera itself into camera 0.
+		// Cameras of an earlier load of the scene are gone; creating slot 0 anew turns this template
+		// camera itself into camera 0.
+		cameras.Clear();
 		Draw( 0, null );
 	}
 

@@ -257,13 +257,18 @@ public class ModelCombiner
         }
 
         int vtxsCnt = 0, bindPoseCnt = 0, indexCnt = 0;
-        // Starts as an empty box at the origin, so the result always contains the origin.
+        // The first mesh's boxes replace these, so the origin counts only where a slot reaches it.
         Bounds bounds = new Bounds();
         Bounds localBnd = new Bounds();
         for (int i = 0; i < slots.Length; i++)
         {
             if (slots[i].mesh == null) continue;
             Mesh sm = slots[i].mesh;
+            if (vtxsCnt == 0)
+            {
+                bounds = sm.bounds;
+                localBnd = slots[i].localBounds;
+            }
             vtxsCnt += sm.vertexCount;
             // Only counted; the final bind pose count comes from the distinct bones actually used.
             bindPoseCnt += sm.bindposes.Length;
@@ -299,6 +304,8 @@ public class ModelCombiner
             il += c;
             vl += sm.vertexCount;
         }
+        // Cleared first, so triangles of an earlier, larger combine do not refuse fewer vertices.
+        dest.Clear();
         dest.vertices = vertices;
         dest.boneWeights = weights;
         dest.bindposes = bindPosesList.ToArray();

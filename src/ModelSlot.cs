@@ -34,7 +34,7 @@ public class ModelSlot : ScriptableObject
             Vector3 w = srctm.TransformPoint(lstp[i]);
             lstp[i] = destm.InverseTransformPoint(w);
         }
-        Bounds result = new Bounds();
+        Bounds result = new Bounds(lstp[0], Vector3.zero);
         for (int i = 0; i < 8; i++)
         {
             result.Encapsulate(lstp[i]);
@@ -43,7 +43,7 @@ public class ModelSlot : ScriptableObject
     }
 
     /// <summary>
-    /// Logs which vertex channels the mesh has. Both uv2 checks test the same channel.
+    /// Logs which vertex channels the mesh has; uv1 and uv2 name the second and third UV sets.
     /// </summary>
     public void ShowInfos()
     {
@@ -68,7 +68,7 @@ public class ModelSlot : ScriptableObject
         {
             Debug.Log("has uv1");
         }
-        if (mesh.uv2 != null && mesh.uv2.Length > 0)
+        if (mesh.uv3 != null && mesh.uv3.Length > 0)
         {
             Debug.Log("has uv2");
         }

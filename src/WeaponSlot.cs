@@ -31,7 +31,7 @@ public class WeaponSlot : UnityEngine.ScriptableObject
             vPoints[idx] = mat4.MultiplyPoint(pos);
         }
 
-        UnityEngine.Bounds result = new UnityEngine.Bounds();
+        UnityEngine.Bounds result = new UnityEngine.Bounds(vPoints[0], UnityEngine.Vector3.zero);
 
         for( int idx = 0; idx < 8; ++idx)
         {

@@ -327,6 +327,17 @@ public class MediaTests : EngineTest
 		CGRenderTexture.Draw(1, new GameObject("Pet"));
 		CGRenderTexture.StopAll();
 		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Camera>(), c => c.name.StartsWith("RenderTextureCamera"));
+
+		// The scene loaded again makes its own template camera slot 0.
+		UnityEngine.Object.Destroy(stage);
+		UnityEngine.Object.Destroy(host);
+		EngineHost.Frame();
+		host = new GameObject("RenderTextures");
+		host.SetActive(false);
+		template = host.AddComponent<CGRenderTexture>().templateCamera = new GameObject("Template").AddComponent<Camera>();
+		host.SetActive(true);
+		Assert.Equal("RenderTextureCamera (1)", template.name);
+		Assert.Same(template.targetTexture, CGRenderTexture.Draw(0, null));
 	}
 
 	[Fact]

@@ -57,12 +57,17 @@ public class ModelTests : EngineTest
 		Assert.Equal(new[] { 0, 1, 1, 1, 2, 1, 3, 3, 3 }, Array.ConvertAll(dest.boneWeights, w => w.boneIndex0));
 		Assert.Equal(new[] { At(1f), At(2f), At(4f), At(9f) }, dest.bindposes);
 		Assert.Equal(9, dest.normals.Length);
-		Assert.Equal(Vector3.zero, dest.bounds.min);
+		Assert.Equal(new Vector3(1f, 0f, 0f), dest.bounds.min);
 		Assert.Equal(new Vector3(6f, 3f, 3f), dest.bounds.max);
 		Assert.Equal(new Vector3(-0.5f, 0f, -0.5f), combined.localBound.min);
 		Assert.Equal(new Vector3(0.5f, 2.5f, 0.5f), combined.localBound.max);
 
 		Assert.Equal(new Vector3(5f, 5f, 5f), ModelCombiner.CombineMeshes(param, ref dest, true).localBound.extents);
+		// Combining again into the same mesh without the weapon leaves its vertices out.
+		param.weaponR = null;
+		ModelCombiner.CombineMeshes(param, ref dest);
+		Assert.Equal(6, dest.vertexCount);
+		Assert.Equal(6, dest.boneWeights.Length);
 		// A slot mesh without tangents cannot be copied.
 		body.mesh.tangents = null;
 		Assert.Throws<ArgumentException>(() => ModelCombiner.CombineMeshes(param, ref dest));
@@ -76,10 +81,12 @@ public class ModelTests : EngineTest
 		Transform src = new GameObject("src").transform, dst = new GameObject("dst").transform;
 		src.localRotation = Quaternion.Euler(0f, 90f, 0f);
 		dst.localPosition = new Vector3(10f, 0f, 0f);
-		// The result is boxed starting from the origin, so it always holds the origin.
+		// The result boxes the corners alone, away from the origin.
 		Bounds b = ModelSlot.TransformBounds(new Bounds(new Vector3(1f, 0f, 0f), new Vector3(2f, 2f, 4f)), src, dst);
 		Near(new Vector3(-12f, -1f, -2f), b.min);
-		Near(new Vector3(0f, 1f, 0f), b.max);
+		Near(new Vector3(-8f, 1f, 0f), b.max);
+		b = WeaponSlot.TransformBounds(new Bounds(Vector3.zero, Vector3.one), At(5f));
+		Near(new Vector3(4.5f, -0.5f, -0.5f), b.min);
 		// A rotated box grows to hold all eight corners.
 		b = WeaponSlot.TransformBounds(new Bounds(Vector3.zero, Vector3.one), Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, 0f, 45f), Vector3.one));
 		Near(new Vector3(0.7071f, 0.7071f, 0.5f), b.extents);
@@ -97,8 +104,8 @@ public class ModelTests : EngineTest
 		plain.tangents = null;
 		plain.uv2 = plain.uv;
 		slot.ShowInfos();
-		Assert.True(Logged("sub 1") && Logged("has normal") && Logged("has uv1") && Logged("has uv2"));
-		Assert.False(Logged("has tangent") || Logged("has color"));
+		Assert.True(Logged("sub 1") && Logged("has normal") && Logged("has uv1"));
+		Assert.False(Logged("has tangent") || Logged("has color") || Logged("has uv2"));
 	}
 
 	/// <summary>An avatar root with Bip01 (Spine (Head), Pelvis) and Render, children in the given order.</summary>
@@ -213,6 +220,11 @@ public class ModelTests : EngineTest
 		Assert.Equal(200f / 256, map.m10, 5);
 		Assert.Equal(0f, map.m11, 5);
 		Assert.Equal(new Vector2(0.5f, 1f), UVMap.GenerateMap(0.25f, 0.5f, 0.75f, 1f) * new Vector2(0.5f, 1f));
+
+		// With no regions the crop halves down to one pixel and stops.
+		AtlasDefinition empty = new AtlasDefinition(2048, 512) { resolutionXScale = 1f, resolutionYScale = 1f };
+		Assert.True(System.Threading.Tasks.Task.Run(empty.Optimize).Wait(5000), "Optimize never ended");
+		Assert.Equal(new Vector2(1, 1), empty.cropResolution);
 	}
 
 	[Fact]

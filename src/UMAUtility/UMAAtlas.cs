@@ -77,9 +77,9 @@ namespace UMAUtility {
         }
 
         /// <summary>
-        /// Halves each crop axis while half still covers the furthest region edge, so the result
-        /// stays the start size divided by a power of two. For example, 2048 with xMax 700 stops at
-        /// 1024.
+        /// Halves each crop axis while half still covers the furthest region edge and one pixel, so
+        /// the result stays the start size divided by a power of two. For example, 2048 with xMax 700
+        /// stops at 1024, and with no regions at 1.
         /// </summary>
         public void Optimize() {
             // if the atlas will be magnified, just return.
@@ -95,14 +95,14 @@ namespace UMAUtility {
             }
             bool shrinkFinished = false;
             while (!shrinkFinished) {
-                if (cropResolution.x * 0.5f >= optRes.x)
+                if (cropResolution.x * 0.5f >= Mathf.Max(optRes.x, 1f))
                     cropResolution.x *= 0.5f;
                 else
                     shrinkFinished = true;
             }
             shrinkFinished = false;
             while (!shrinkFinished) {
-                if (cropResolution.y * 0.5f >= optRes.y)
+                if (cropResolution.y * 0.5f >= Mathf.Max(optRes.y, 1f))
                     cropResolution.y *= 0.5f;
                 else
                     shrinkFinished = true;
