@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using LuaInterface;
 
@@ -107,7 +108,7 @@ public class LuaEventListener : MonoBehaviour
             return;
         }
         // Handlers receive self as their first argument, followed by the event arguments.
-        luaFunction.Call(self, args);
+        luaFunction.Call(new[] { self }.Concat(args).ToArray());
     }
 
     void Awake()

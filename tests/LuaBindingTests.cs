@@ -166,8 +166,7 @@ public class LuaBindingTests : EngineTest
 
 		r = lua.DoString("return table.concat(events, ', '), args.TriggerEnter");
 		Assert.Equal("Start npc, OnDisable npc, OnEnable npc, TriggerEnter npc, TriggerExit npc, Buy again npc, OnDisable npc, OnDestroy npc", r[0]);
-		// The event's arguments come after self as one array.
-		Assert.Equal(new object[] { wall }, r[1]);
+		Assert.Same(wall, r[1]);
 	}
 
 	[Fact]
