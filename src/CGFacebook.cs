@@ -15,8 +15,8 @@ public class CGFacebook
 	static bool pcisInitialized = false;
 	public static bool isInitialized { get { return Facebook.Unity.FB.IsInitialized; } }
 	public static bool isLoggedIn { get { return Facebook.Unity.FB.IsLoggedIn; } }
-	public static string accessToken { get { {return Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;} } }
-	public static string userId { get { {return Facebook.Unity.AccessToken.CurrentAccessToken.UserId;} } }
+	public static string accessToken { get { {return Facebook.Unity.AccessToken.CurrentAccessToken == null ? string.Empty : Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;} } }
+	public static string userId { get { {return Facebook.Unity.AccessToken.CurrentAccessToken == null ? string.Empty : Facebook.Unity.AccessToken.CurrentAccessToken.UserId;} } }
 
 	public static void Init ()
 	{

@@ -36,6 +36,7 @@ public static class FridayCashFlow
 			// The plugin is given the price as a double, so the ushort is widened and stays within
 			// 0 to 65535.
 			fridayInstane.Call("SetInfoToBuy", productName, (double)productPirce, CustID);
+			fridayInstane.Dispose();
 		}
 	}
 

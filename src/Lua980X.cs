@@ -94,7 +94,8 @@ public class Lua980X : MonoBehaviour
             yield return www_getIP;
 
             var jsonDict = JsonConvert.DeserializeObject<Dictionary<string, object>>(www_getIP.text);
-            Artifact.PublicIP = jsonDict["ip"].ToString();
+            if (jsonDict != null && jsonDict.ContainsKey("ip"))
+                Artifact.PublicIP = jsonDict["ip"].ToString();
 
             www_getIP.Dispose();
         }

@@ -225,9 +225,9 @@ public static class LuaHelper
 
 	public static string GetMoneyString(double value)
 	{
-		// Values of zero or less, and values that round to zero, become "0", because the "#,#"
-		// format prints nothing for zero. For example, 1234567 becomes "1,234,567".
-		return value > 0 ? value.ToString("#,#", CultureInfo.InvariantCulture) : "0";
+		// Values of zero or less, and values that round to zero, become "0", because the "#,0"
+		// format keeps the last digit. For example, 1234567 becomes "1,234,567".
+		return value > 0 ? value.ToString("#,0", CultureInfo.InvariantCulture) : "0";
 	}
 
 	public static string EscapeURL(string url)
