@@ -192,8 +192,9 @@ public class AsyncClientSocket
 			socket = null;
 
 			errorCode = (SocketError)(-1);
-			// OnDisconnected fires here. lastStatus then drops to None without another event, and
-			// Connect becomes possible again.
+			// OnDisconnected fires here, unless Update already raised it for a connection the server
+			// closed. lastStatus then drops to None without another event, and Connect becomes
+			// possible again.
 			currentStatus = ENetStatus.Disconnected;
 			lastStatus = ENetStatus.Disconnected;
 		}
@@ -336,8 +337,9 @@ public class AsyncClientSocket
 			return;
 		}
 
-		// Checking Available keeps the polled Receive from blocking the caller.
-		if( socket.Available <= 0 )
+		// Checking Available keeps the polled Receive from blocking the caller; with nothing
+		// available, a readable socket means the server closed it, and Receive then reads 0 bytes.
+		if( socket.Available <= 0 && !socket.Poll( 0, SelectMode.SelectRead ) )
 		{
 			return;
 		}
@@ -346,6 +348,11 @@ public class AsyncClientSocket
 		{
 			int count = socket.Receive(receiveBuffer);
 			receivePacket.WriteBytes(receiveBuffer, 0, count);
+
+			if( count == 0 )
+			{
+				currentStatus = ENetStatus.Disconnected;
+			}
 		}
 		catch( SocketException e )
 		{

@@ -92,6 +92,10 @@ public class NetworkTests : EngineTest
 		Assert.Equal(new[] { "disconnected", "connected" }, events.Skip(5));
 		CGNetwork.Reset();
 		Assert.Equal("disconnected", events.Last());
+
+		// The server closing the connection raises the disconnect too.
+		ConnectServer().Close();
+		RunUntil(() => events.Last() == "disconnected");
 	}
 
 	[Fact]
