@@ -105,9 +105,9 @@ public class Packet
     {
         int size = sizeof(byte);
         byte value = 0;
-        // A read past the buffer returns 0 and leaves readIndex where it was; every fixed-size
-        // read below does the same.
-        if (readIndex + size <= data.Length)
+        // A read past the written data returns 0 and leaves readIndex where it was; every
+        // fixed-size read below does the same.
+        if (readIndex + size <= writeIndex)
         {
             value = data[readIndex];
             readIndex += size;
@@ -130,7 +130,7 @@ public class Packet
         int length = ReadInt32();
         // On a negative or too-large length the result is empty, yet the 4-byte prefix has already
         // been consumed.
-        if (data == null || length < 0 || length > data.Length - readIndex)
+        if (data == null || length < 0 || length > writeIndex - readIndex)
             return new byte[0];
         int size = length * sizeof(byte);
         byte[] value = new byte[length];
@@ -151,7 +151,7 @@ public class Packet
     {
         int size = sizeof(sbyte);
         sbyte value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (sbyte)data[readIndex];
             readIndex += size;
@@ -171,7 +171,7 @@ public class Packet
     {
         int size = sizeof(char);
         char value = '\0';
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToChar(data, readIndex);
             readIndex += size;
@@ -198,7 +198,7 @@ public class Packet
     {
         int size = sizeof(bool);
         bool value = false;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             // Any nonzero byte reads as true.
             if (data[readIndex] != 0x00)
@@ -227,7 +227,7 @@ public class Packet
     {
         int size = sizeof(ushort);
         ushort value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (ushort)(data[readIndex] | data[readIndex + 1] << 8);
             readIndex += size;
@@ -247,7 +247,7 @@ public class Packet
     {
         int size = sizeof(short);
         short value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (short)(data[readIndex] | data[readIndex + 1] << 8);
             readIndex += size;
@@ -269,7 +269,7 @@ public class Packet
     {
         int size = sizeof(uint);
         uint value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (uint)(data[readIndex] | data[readIndex + 1] << 8 | data[readIndex + 2] << 16 | data[readIndex + 3] << 24);
             readIndex += size;
@@ -291,7 +291,7 @@ public class Packet
     {
         int size = sizeof(int);
         int value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (int)(data[readIndex] | data[readIndex + 1] << 8 | data[readIndex + 2] << 16 | data[readIndex + 3] << 24);
             readIndex += size;
@@ -311,7 +311,7 @@ public class Packet
     {
         int size = sizeof(float);
         float value = 0.0f;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToSingle(data, readIndex);
             readIndex += size;
@@ -331,7 +331,7 @@ public class Packet
     {
         int size = sizeof(ulong);
         ulong value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToUInt64(data, readIndex);
             readIndex += size;
@@ -351,7 +351,7 @@ public class Packet
     {
         int size = sizeof(long);
         long value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToInt64(data, readIndex);
             readIndex += size;
@@ -371,7 +371,7 @@ public class Packet
     {
         int size = sizeof(double);
         double value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToDouble(data, readIndex);
             readIndex += size;
@@ -395,7 +395,7 @@ public class Packet
         // If the payload is short, the result is empty but the 2-byte prefix stays consumed.
         int size = ReadUInt16() * 2;
         string value = string.Empty;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = Encoding.Unicode.GetString(data, readIndex, size);
             readIndex += size;

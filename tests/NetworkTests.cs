@@ -188,6 +188,15 @@ public class NetworkTests : EngineTest
 		packet.Clear();
 		packet.Write(1000);
 		Assert.Empty(packet.ReadBytes());
+
+		// Reads stop at the written data; the stale bytes behind it are not read.
+		packet.Clear();
+		packet.Write(-1);
+		packet.Clear();
+		packet.Write((short)5);
+		Assert.Equal(0, packet.Read<int>());
+		packet.MoveDataToHead();
+		Assert.Equal(5, packet.Read<short>());
 	}
 
 	[Fact]
