@@ -407,7 +407,7 @@ public class Packet
     /// <summary>
     /// Picks the encoding from the value's runtime type code. Any other value is written as its
     /// public fields in GetFields order, recursing into each, so the reader must see the same field
-    /// order.
+    /// order. A null string or object field or element is written as NewValue of its type.
     /// </summary>
     public void Write(object value)
     {
@@ -478,7 +478,7 @@ public class Packet
                     {
                         for (int j = 0; j < array.Length; ++j)
                         {
-                            Write(array.GetValue(j));
+                            Write(array.GetValue(j) ?? NewValue(fields[i].FieldType.GetElementType()));
                         }
                     }
                 }
@@ -487,7 +487,7 @@ public class Packet
                     // Constant fields are skipped: they hold no per-instance data and cannot be
                     // set when reading.
                     if (!fields[i].IsLiteral)
-                        Write(fields[i].GetValue(value));
+                        Write(fields[i].GetValue(value) ?? NewValue(fields[i].FieldType));
                 }
             }
         }
@@ -495,7 +495,7 @@ public class Packet
 
     /// <summary>
     /// Mirrors Write: the current value's runtime type decides what is decoded, and object fields
-    /// are filled in place.
+    /// are filled in place; a null field or element is first given NewValue of its type.
     /// </summary>
     void Read(ref object value)
     {
@@ -583,7 +583,7 @@ public class Packet
                         {
                             // Each element's current value picks its type, so new arrays of value
                             // types decode as their element type.
-                            object obj = array.GetValue(j);
+                            object obj = array.GetValue(j) ?? NewValue(fields[i].FieldType.GetElementType());
                             Read(ref obj);
                             array.SetValue(obj, j);
                         }
@@ -593,7 +593,7 @@ public class Packet
                 {
                     if (!fields[i].IsLiteral)
                     {
-                        object obj = fields[i].GetValue(value);
+                        object obj = fields[i].GetValue(value) ?? NewValue(fields[i].FieldType);
                         Read(ref obj);
                         fields[i].SetValue(value, obj);
                     }
@@ -604,13 +604,21 @@ public class Packet
 
     /// <summary>
     /// defaultValue supplies the type to decode and comes back unchanged where no case applies. A
-    /// class instance is filled in place and returned itself.
+    /// class instance is filled in place and returned itself; a null one is NewValue of T.
     /// </summary>
     public T Read<T>(T defaultValue = default(T))
     {
-        object value = defaultValue;
+        object value = (object)defaultValue ?? NewValue(typeof(T));
         Read(ref value);
         return (T)value;
+    }
+
+    /// <summary>
+    /// What a null string or object stands for on the wire: an empty string, or a new instance.
+    /// </summary>
+    static object NewValue(Type type)
+    {
+        return type == typeof(string) ? string.Empty : Activator.CreateInstance(type);
     }
 
     /// <summary>

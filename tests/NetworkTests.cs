@@ -121,11 +121,11 @@ public class NetworkTests : EngineTest
 	{
 		public const int Version = 2;
 		public int id;
-		public string name = ""; // a null string field cannot be read into
+		public string name;
 		[Array(3)]
 		public short[] values;
 		public byte[] unsized;
-		public Inner inner = new Inner();
+		public Inner inner;
 	}
 
 	[Fact]
@@ -142,8 +142,10 @@ public class NetworkTests : EngineTest
 		packet.Clear();
 		packet.Write((byte)7);
 		packet.Write((ushort)513);
+		packet.Write("ab");
 		Assert.Equal(7, packet.Read<byte>());
 		Assert.Equal(513, packet.Read<ushort>());
+		Assert.Equal("ab", packet.Read<string>());
 
 		packet.Clear();
 		packet.Write(new Sample { id = 42, name = "ab", values = new short[] { 1, -2, 3 }, inner = new Inner { weight = 0.5 } });
@@ -154,6 +156,12 @@ public class NetworkTests : EngineTest
 		Assert.Equal(new short[] { 1, -2, 3 }, read.values);
 		Assert.Null(read.unsized);
 		Assert.Equal(0.5, read.inner.weight);
+		Assert.Equal(0, packet.Length);
+
+		// Null string and object fields go out as an empty string and a new object.
+		packet.Write(new Sample { values = new short[3] });
+		Assert.Equal(4 + 2 + 6 + 8, packet.Length);
+		Assert.Equal("", packet.Read(new Sample()).name);
 		Assert.Equal(0, packet.Length);
 	}
 
