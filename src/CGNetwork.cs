@@ -243,6 +243,8 @@ public class CGNetwork : MonoBehaviour
                 // Length 封包長度錯誤
                 case EDecodeResult.ERR_Length:
                 // 等待下個封包
+                // The partial frame moves to the front first, so consumed bytes do not pile up.
+                recPacket.MoveDataToHead();
                 return;
             }
 
