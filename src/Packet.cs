@@ -105,9 +105,9 @@ public class Packet
     {
         int size = sizeof(byte);
         byte value = 0;
-        // A read past the buffer returns 0 and leaves readIndex where it was; every fixed-size
-        // read below does the same.
-        if (readIndex + size <= data.Length)
+        // A read past the written data returns 0 and leaves readIndex where it was; every
+        // fixed-size read below does the same.
+        if (readIndex + size <= writeIndex)
         {
             value = data[readIndex];
             readIndex += size;
@@ -130,7 +130,7 @@ public class Packet
         int length = ReadInt32();
         // On a negative or too-large length the result is empty, yet the 4-byte prefix has already
         // been consumed.
-        if (data == null || length < 0 || length > data.Length - readIndex)
+        if (data == null || length < 0 || length > writeIndex - readIndex)
             return new byte[0];
         int size = length * sizeof(byte);
         byte[] value = new byte[length];
@@ -151,7 +151,7 @@ public class Packet
     {
         int size = sizeof(sbyte);
         sbyte value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (sbyte)data[readIndex];
             readIndex += size;
@@ -171,7 +171,7 @@ public class Packet
     {
         int size = sizeof(char);
         char value = '\0';
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToChar(data, readIndex);
             readIndex += size;
@@ -198,7 +198,7 @@ public class Packet
     {
         int size = sizeof(bool);
         bool value = false;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             // Any nonzero byte reads as true.
             if (data[readIndex] != 0x00)
@@ -227,7 +227,7 @@ public class Packet
     {
         int size = sizeof(ushort);
         ushort value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (ushort)(data[readIndex] | data[readIndex + 1] << 8);
             readIndex += size;
@@ -247,7 +247,7 @@ public class Packet
     {
         int size = sizeof(short);
         short value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (short)(data[readIndex] | data[readIndex + 1] << 8);
             readIndex += size;
@@ -269,7 +269,7 @@ public class Packet
     {
         int size = sizeof(uint);
         uint value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (uint)(data[readIndex] | data[readIndex + 1] << 8 | data[readIndex + 2] << 16 | data[readIndex + 3] << 24);
             readIndex += size;
@@ -291,7 +291,7 @@ public class Packet
     {
         int size = sizeof(int);
         int value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = (int)(data[readIndex] | data[readIndex + 1] << 8 | data[readIndex + 2] << 16 | data[readIndex + 3] << 24);
             readIndex += size;
@@ -311,7 +311,7 @@ public class Packet
     {
         int size = sizeof(float);
         float value = 0.0f;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToSingle(data, readIndex);
             readIndex += size;
@@ -331,7 +331,7 @@ public class Packet
     {
         int size = sizeof(ulong);
         ulong value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToUInt64(data, readIndex);
             readIndex += size;
@@ -351,7 +351,7 @@ public class Packet
     {
         int size = sizeof(long);
         long value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToInt64(data, readIndex);
             readIndex += size;
@@ -371,7 +371,7 @@ public class Packet
     {
         int size = sizeof(double);
         double value = 0;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = BitConverter.ToDouble(data, readIndex);
             readIndex += size;
@@ -395,7 +395,7 @@ public class Packet
         // If the payload is short, the result is empty but the 2-byte prefix stays consumed.
         int size = ReadUInt16() * 2;
         string value = string.Empty;
-        if (readIndex + size <= data.Length)
+        if (readIndex + size <= writeIndex)
         {
             value = Encoding.Unicode.GetString(data, readIndex, size);
             readIndex += size;
@@ -407,7 +407,7 @@ public class Packet
     /// <summary>
     /// Picks the encoding from the value's runtime type code. Any other value is written as its
     /// public fields in GetFields order, recursing into each, so the reader must see the same field
-    /// order.
+    /// order. A null string or object field or element is written as NewValue of its type.
     /// </summary>
     public void Write(object value)
     {
@@ -478,7 +478,7 @@ public class Packet
                     {
                         for (int j = 0; j < array.Length; ++j)
                         {
-                            Write(array.GetValue(j));
+                            Write(array.GetValue(j) ?? NewValue(fields[i].FieldType.GetElementType()));
                         }
                     }
                 }
@@ -487,7 +487,7 @@ public class Packet
                     // Constant fields are skipped: they hold no per-instance data and cannot be
                     // set when reading.
                     if (!fields[i].IsLiteral)
-                        Write(fields[i].GetValue(value));
+                        Write(fields[i].GetValue(value) ?? NewValue(fields[i].FieldType));
                 }
             }
         }
@@ -495,7 +495,7 @@ public class Packet
 
     /// <summary>
     /// Mirrors Write: the current value's runtime type decides what is decoded, and object fields
-    /// are filled in place.
+    /// are filled in place; a null field or element is first given NewValue of its type.
     /// </summary>
     void Read(ref object value)
     {
@@ -583,7 +583,7 @@ public class Packet
                         {
                             // Each element's current value picks its type, so new arrays of value
                             // types decode as their element type.
-                            object obj = array.GetValue(j);
+                            object obj = array.GetValue(j) ?? NewValue(fields[i].FieldType.GetElementType());
                             Read(ref obj);
                             array.SetValue(obj, j);
                         }
@@ -593,7 +593,7 @@ public class Packet
                 {
                     if (!fields[i].IsLiteral)
                     {
-                        object obj = fields[i].GetValue(value);
+                        object obj = fields[i].GetValue(value) ?? NewValue(fields[i].FieldType);
                         Read(ref obj);
                         fields[i].SetValue(value, obj);
                     }
@@ -604,13 +604,21 @@ public class Packet
 
     /// <summary>
     /// defaultValue supplies the type to decode and comes back unchanged where no case applies. A
-    /// class instance is filled in place and returned itself.
+    /// class instance is filled in place and returned itself; a null one is NewValue of T.
     /// </summary>
     public T Read<T>(T defaultValue = default(T))
     {
-        object value = defaultValue;
+        object value = (object)defaultValue ?? NewValue(typeof(T));
         Read(ref value);
         return (T)value;
+    }
+
+    /// <summary>
+    /// What a null string or object stands for on the wire: an empty string, or a new instance.
+    /// </summary>
+    static object NewValue(Type type)
+    {
+        return type == typeof(string) ? string.Empty : Activator.CreateInstance(type);
     }
 
     /// <summary>
