@@ -90,8 +90,8 @@ public class UIScrollOnCenter : MonoBehaviour, IBeginDragHandler, IEndDragHandle
         // A drag must move past moveRange/2 of a page to count, e.g. spacing 200 and moveRange 0.5
         // give a 50 unit nudge.
         pageCheckOffset = scrollContent.spacing.x * moveRange * 0.5f;
-        // rowCount is 0 when the height is below one spacing.
-        int rowCount = Mathf.FloorToInt(rectTransform.sizeDelta.y / scrollContent.spacing.y);
+        // At least one row, as UIScrollContent lays out when the height is below one spacing.
+        int rowCount = Mathf.Max(1, Mathf.FloorToInt(rectTransform.sizeDelta.y / scrollContent.spacing.y));
         maxPage = dataCount / rowCount + (dataCount % rowCount == 0 ? 0 : 1);
         // Pages already visible at once are subtracted, so the last page puts the final column at
         // the right edge.
@@ -136,8 +136,8 @@ public class UIScrollOnCenter : MonoBehaviour, IBeginDragHandler, IEndDragHandle
 
     private void SetCurrentPage(int page)
     {
-        // With maxPage at or below 0 the upper bound is negative, and Clamp then returns it.
-        currentPage = Mathf.Clamp(page, 0, maxPage - 1);
+        // With maxPage at or below 0 everything fits, and page 0 is the only one.
+        currentPage = Mathf.Clamp(page, 0, Mathf.Max(0, maxPage - 1));
         currentPagePosition = new Vector2(-(pageSize * currentPage), 0);
         UpdatePagePoint();
         UpdatePageSwitch();

@@ -164,7 +164,7 @@ public class UIText : UnityEngine.UI.Text, IPointerClickHandler
             int endIndex = (urlInfos[infoIndex].endIndex - 1) * 4 + 3;
             // Links whose last character was not emitted, e.g. cut off by overflow, keep their old
             // box.
-            if (endIndex < toFill.currentIndexCount)
+            if (endIndex < toFill.currentVertCount)
             {
                 int itemCorrdinateCount = urlInfos[infoIndex].endIndex - urlInfos[infoIndex].startIndex;
                 for (int i = 0; i < itemCorrdinateCount; i++)
@@ -188,7 +188,7 @@ public class UIText : UnityEngine.UI.Text, IPointerClickHandler
 
         for (int infoIndex = 0; infoIndex < imageInfos.Count; infoIndex++)
         {
-            if (imageInfos[infoIndex].vertexIndex < toFill.currentIndexCount)
+            if (imageInfos[infoIndex].vertexIndex < toFill.currentVertCount)
             {
                 toFill.PopulateUIVertex(ref leftTopVertex, imageInfos[infoIndex].vertexIndex);
                 toFill.PopulateUIVertex(ref rightBottomVertex, imageInfos[infoIndex].vertexIndex + 2);

@@ -85,8 +85,8 @@ public class UITextAnchor : MonoBehaviour
         tempHeight = LayoutUtility.GetPreferredHeight(target.rectTransform);
 
         // With anchorMin.x 0.5, preferred width 200 and leftOffset 10, the left edge lands at
-        // anchoredPosition.x - 90.
-        rectTransform.offsetMin = target.rectTransform.anchoredPosition + new Vector2(-tempWidth * target.rectTransform.anchorMin.x + leftOffset, -tempHeight * target.rectTransform.anchorMin.y + buttomOffset);
+        // anchoredPosition.x - 110.
+        rectTransform.offsetMin = target.rectTransform.anchoredPosition + new Vector2(-tempWidth * target.rectTransform.anchorMin.x - leftOffset, -tempHeight * target.rectTransform.anchorMin.y - buttomOffset);
         rectTransform.offsetMax = target.rectTransform.anchoredPosition + new Vector2(tempWidth * (1.0f - target.rectTransform.anchorMax.x) + rightOffset, tempHeight * (1.0f - target.rectTransform.anchorMax.y) + topOffset);
     }
 }

@@ -197,7 +197,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 		Dictionary<EventTriggerType, Action> handlers = new Dictionary<EventTriggerType, Action>
 		{
 			{ EventTriggerType.BeginDrag, () => ev.OnBeginDrag(Pointer) }, { EventTriggerType.Cancel, () => ev.OnCancel(data) },
-			{ EventTriggerType.Deselect, () => ev.OnDeselect(data) }, { EventTriggerType.Drag, () => ev.OnDrag(Pointer) },
+			{ EventTriggerType.Deselect, () => ev.OnDeselect(data) }, { EventTriggerType.Drag, () => ev.GetComponent<IDragHandler>().OnDrag(Pointer) },
 			{ EventTriggerType.Drop, () => ev.OnDrop(Pointer) }, { EventTriggerType.EndDrag, () => ev.OnEndDrag(Pointer) },
 			{ EventTriggerType.InitializePotentialDrag, () => ev.OnInitializePotentialDrag(Pointer) }, { EventTriggerType.Move, () => ev.OnMove(axis) },
 			{ EventTriggerType.PointerClick, () => ev.OnPointerClick(Pointer) }, { EventTriggerType.PointerDown, () => ev.OnPointerDown(Pointer) },
@@ -306,6 +306,14 @@ events = 0 function OnEvent(e) events = events + 1 end";
 		Assert.Equal("shop", Lua.DoString("return urls[1]")[0]);
 		Assert.Equal(new object[] { center.x - 150.0, center.y + 40.0 }, Lua.DoString("return clickedAt.x, clickedAt.y"));
 
+		// The second line is past the rect's height: the link and the quad on it get no vertices.
+		UIText cut = AddChild<UIText>(null, "Cut");
+		cut.rectTransform.sizeDelta = new Vector2(400f, 30f);
+		cut.fontSize = 20;
+		cut.text = "abcdefghi\n<url=x>jk</url> <quad a=Emoji s=fire w=30 h=30 c=3 o=2 size=24 />";
+		EngineHost.RunFrames(2);
+		Assert.Equal(2, cut.GetComponentsInChildren<UIGifImage>().Length);
+
 		// The quad's three frames step every 0.3 s, then the round pauses for max(updateInterval, roundInterval).
 		images[1].roundInterval = 1f;
 		List<(float, string)> shown = new List<(float, string)>();
@@ -411,6 +419,11 @@ events = 0 function OnEvent(e) events = events + 1 end";
 		Assert.Equal(new[] { (12, 12), (13, 13) }, changes);
 		Assert.True(items[12].gameObject.activeSelf);
 		Assert.False(items[13].gameObject.activeSelf || items[0].gameObject.activeSelf);
+
+		// A view lower than a row holds one row; 3 entries then fit, and the page stays 0.
+		view.sizeDelta = new Vector2(500f, 50f);
+		list.Reset(3);
+		Assert.Equal(0, center.currentPage);
 	}
 
 	[Fact]
@@ -424,8 +437,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 		label.rectTransform.anchoredPosition = new Vector2(10f, 20f);
 		UITextAnchor anchor = AddChild<UITextAnchor>(parent.gameObject, "Back");
 		anchor.target = label;
-		anchor.leftOffset = anchor.buttomOffset = -5f;
-		anchor.rightOffset = anchor.topOffset = 5f;
+		anchor.leftOffset = anchor.rightOffset = anchor.buttomOffset = anchor.topOffset = 5f;
 		EngineHost.Frame();
 		Assert.Equal(new Vector2(50f, 30f), anchor.rectTransform.rect.size);
 		Assert.Equal(new Vector2(10f, 20f), anchor.rectTransform.anchoredPosition);

@@ -53,6 +53,7 @@ namespace UnityEngine.UI
 		readonly List<int> indices = new List<int>();
 
 		public int currentIndexCount { get { return indices.Count; } }
+		public int currentVertCount { get { return vertices.Count; } }
 
 		public void Clear()
 		{

@@ -2,7 +2,8 @@
 // frame through OnPopulateMesh), Text (one quad per character, fontSize/2 wide and fontSize high,
 // lines on '\n', a <quad size=N .../> tag an N by N quad on its first character, the rich-text tags
 // <color>, <b>, <i>, <size> no room, as with supportRichText on; its preferred size is that layout's
-// extent) and Slider (value clamped to 0..1).
+// extent; lines below the rect's height get no quads, as with verticalOverflow Truncate) and Slider
+// (value clamped to 0..1).
 using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 
@@ -103,6 +104,8 @@ namespace UnityEngine.UI
 			UIVertex[] quad = new UIVertex[4];
 			foreach (Rect r in Layout())
 			{
+				// Every character's rect tops at its line's top.
+				if (r.yMax - fontSize < -area.height) break;
 				for (int k = 0; k < 4; k++) quad[k].color = color;
 				quad[0].position = origin + new Vector2(r.xMin, r.yMax);
 				quad[1].position = origin + new Vector2(r.xMax, r.yMax);
