@@ -91,11 +91,11 @@ public class UIScrollOnCenter : MonoBehaviour, IBeginDragHandler, IEndDragHandle
         // give a 50 unit nudge.
         pageCheckOffset = scrollContent.spacing.x * moveRange * 0.5f;
         // At least one row, as UIScrollContent lays out when the height is below one spacing.
-        int rowCount = Mathf.Max(1, Mathf.FloorToInt(rectTransform.sizeDelta.y / scrollContent.spacing.y));
+        int rowCount = Mathf.Max(1, Mathf.FloorToInt(rectTransform.rect.height / scrollContent.spacing.y));
         maxPage = dataCount / rowCount + (dataCount % rowCount == 0 ? 0 : 1);
         // Pages already visible at once are subtracted, so the last page puts the final column at
         // the right edge.
-        maxPage = maxPage - Mathf.FloorToInt(rectTransform.sizeDelta.x / scrollContent.spacing.x - 1);
+        maxPage = maxPage - Mathf.FloorToInt(rectTransform.rect.width / scrollContent.spacing.x - 1);
 
         InitPagePoint();
         InitPageSwitch();

@@ -73,7 +73,7 @@ public class UIText : UnityEngine.UI.Text, IPointerClickHandler
         }
         set
         {
-            m_text = value;
+            m_text = value ?? string.Empty;
             // Links are parsed first because this rewrites m_text without the url tags; the image
             // indices are then read from the rewritten text.
             GetUrlInfos();

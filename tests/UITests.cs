@@ -85,7 +85,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	{
 		StartGame();
 		GameObject panel = new GameObject("UI_Shop", typeof(RectTransform));
-		Text title = AddChild<Text>(panel, "title"), hidden = AddChild<Text>(panel, "hidden"), odd = AddChild<Text>(panel, "odd"), none = AddChild<Text>(panel, "none");
+		Text title = AddChild<Text>(panel, "title"), hidden = AddChild<Text>(panel, "hidden"), odd = AddChild<Text>(panel, "odd"), none = AddChild<UIText>(panel, "none");
 		title.text = "@7@";
 		hidden.text = "@12@";
 		hidden.gameObject.SetActive(false);
@@ -350,8 +350,10 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	[Fact]
 	public void J19_ScrollContentRecyclesItemsAndSnapsToPages()
 	{
-		RectTransform view = AddChild<RectTransform>(null, "Scroll");
-		view.sizeDelta = new Vector2(500f, 200f);
+		RectTransform panel = AddChild<RectTransform>(null, "Panel"), view = AddChild<RectTransform>(panel.gameObject, "Scroll");
+		panel.sizeDelta = new Vector2(500f, 200f);
+		view.anchorMin = view.sizeDelta = Vector2.zero;
+		view.anchorMax = Vector2.one;
 		ScrollRect scroll = view.gameObject.AddComponent<ScrollRect>();
 		scroll.vertical = false;
 		UIScrollOnCenter center = view.gameObject.AddComponent<UIScrollOnCenter>();
@@ -421,7 +423,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 		Assert.False(items[13].gameObject.activeSelf || items[0].gameObject.activeSelf);
 
 		// A view lower than a row holds one row; 3 entries then fit, and the page stays 0.
-		view.sizeDelta = new Vector2(500f, 50f);
+		panel.sizeDelta = new Vector2(500f, 50f);
 		list.Reset(3);
 		Assert.Equal(0, center.currentPage);
 	}
