@@ -26,6 +26,7 @@ IPointerExitHandler,
 IPointerUpHandler,
 IScrollHandler,
 ISelectHandler,
+ISubmitHandler,
 IUpdateSelectedHandler
 {
     /// <summary>
@@ -91,10 +92,10 @@ IUpdateSelectedHandler
     void CallEventDelegate(EventTriggerType triggerType)
     {
         // C# listeners run before script listeners. An exception in one is logged and the rest
-        // still run.
+        // still run. Each list is copied first, so a listener may change the listeners.
         if(eventDelegates.ContainsKey(triggerType))
         {
-            foreach(Action<UIEvent> action in eventDelegates[triggerType])
+            foreach(Action<UIEvent> action in eventDelegates[triggerType].ToArray())
             {
                 try
                 {
@@ -109,7 +110,7 @@ IUpdateSelectedHandler
 
         if(luaEventDelegates.ContainsKey(triggerType))
         {
-            foreach(LuaFunction luaFunction in luaEventDelegates[triggerType])
+            foreach(LuaFunction luaFunction in luaEventDelegates[triggerType].ToArray())
             {
 
                 try

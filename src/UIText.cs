@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using UnityEngine.EventSystems;
 
 /// <summary>
@@ -103,9 +104,9 @@ public class UIText : UnityEngine.UI.Text, IPointerClickHandler
             urlInfo.endIndex = match.Index + urlInfo.showText.Length;
             urlInfos.Add(urlInfo);
 
-            // Replace swaps every copy of the same link markup at once; the search then restarts
-            // from the start of the text.
-            this.m_text = this.m_text.Replace(match.Value, urlInfo.showText);
+            // Only this copy of the link markup is swapped, so a later copy gets its own entry; the
+            // search then restarts from the start of the text.
+            this.m_text = this.m_text.Remove(match.Index, match.Length).Insert(match.Index, urlInfo.showText);
             match = REGEX_URL.Match(this.m_text);
         }
     }
@@ -123,11 +124,11 @@ public class UIText : UnityEngine.UI.Text, IPointerClickHandler
             imageInfo.vertexIndex = match.Index * 4;
             imageInfo.atlasName = match.Groups[1].Value;
             imageInfo.spriteName = match.Groups[2].Value;
-            imageInfo.width = float.Parse(match.Groups[3].Value);
-            imageInfo.height = float.Parse(match.Groups[4].Value);
+            imageInfo.width = float.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture);
+            imageInfo.height = float.Parse(match.Groups[4].Value, CultureInfo.InvariantCulture);
             imageInfo.count = int.Parse(match.Groups[5].Value);
-            imageInfo.offSetY = float.Parse(match.Groups[6].Value);
-            imageInfo.size = float.Parse(match.Groups[7].Value);
+            imageInfo.offSetY = float.Parse(match.Groups[6].Value, CultureInfo.InvariantCulture);
+            imageInfo.size = float.Parse(match.Groups[7].Value, CultureInfo.InvariantCulture);
             imageInfos.Add(imageInfo);
         }
     }
