@@ -211,6 +211,7 @@ public class RMSGlobal
         MD5 md5 = new MD5CryptoServiceProvider();
         byte[] retVal = md5.ComputeHash(file);
         file.Close();
+        md5.Dispose();
 
         string md5Ret = string.Empty;
         for (int i = 0; i < retVal.Length; i++)
@@ -301,16 +302,18 @@ public class RMSGlobal
         FileStream fs = new FileStream(outFile, FileMode.Create);
         // Z_BEST_COMPRESSION trades speed for the smallest output.
         ZOutputStream outZStream = new ZOutputStream(fs, zlibConst.Z_BEST_COMPRESSION);
-        FileStream inFs = new FileStream(inFile, FileMode.Open);
+        FileStream inFs = null;
 
         try
         {
-            // Copy errors are logged and not rethrown; outFile then keeps whatever was written.
+            inFs = new FileStream(inFile, FileMode.Open);
+            // Copy errors are logged and rethrown; outFile then keeps whatever was written.
             CopyStream(inFs, outZStream);
         }
         catch (Exception ex)
         {
             Debug.LogException(ex);
+            throw;
         }
         finally
         {
@@ -318,7 +321,7 @@ public class RMSGlobal
             // is still open.
             outZStream.Close();
             fs.Close();
-            inFs.Close();
+            if (inFs != null) inFs.Close();
         }
 	}
 	
@@ -333,15 +336,17 @@ public class RMSGlobal
         // Without a level the zlib stream inflates what is written to it, so compressed bytes from
         // inFile go in and plain bytes reach outFile.
         ZOutputStream outZStream = new ZOutputStream(fs);
-        FileStream inFs = new FileStream(inFile, FileMode.Open);
+        FileStream inFs = null;
 
         try
         {
+            inFs = new FileStream(inFile, FileMode.Open);
             CopyStream(inFs, outZStream);
         }
         catch (Exception ex)
         {
             Debug.LogException(ex);
+            throw;
         }
         finally
         {
@@ -349,7 +354,7 @@ public class RMSGlobal
             // closes.
             outZStream.Close();
             fs.Close();
-            inFs.Close();
+            if (inFs != null) inFs.Close();
         }
 	}
 }
