@@ -156,6 +156,7 @@ public static class CommonUtils
 	{
 		MD5CryptoServiceProvider md5Provider = new MD5CryptoServiceProvider();
 		byte[] bytes = md5Provider.ComputeHash(value);
+		md5Provider.Dispose();
 
 		string returnValue = string.Empty;
 		for (int i = 0; i < bytes.Length; i++)

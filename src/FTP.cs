@@ -250,6 +250,7 @@ public class FTP
             Stream ftpStream = ftpResponse.GetResponseStream();
             byte[] buffer = new byte[1024];
             // Overwrites any local file with the same name.
+            using (ftpResponse)
             using (Stream file = File.Create(localDirectoryPath + "/" + fileName))
             {
                 while (true)
@@ -264,7 +265,6 @@ public class FTP
                     file.Write(buffer, 0, readCount);
                 }
             }
-            ftpResponse.Close();
         }
         catch (WebException ex)
         {

@@ -135,6 +135,7 @@ public class ZlibFilesPack
 
 		if (fm.Position != header.infosSize | header.infosSize > MAX_INFO_SIZE)
 		{
+			fm.Close();
 			throw new System.Exception("ZlibFilesPack infos size not match");
 		}
 
