@@ -81,7 +81,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	}
 
 	[Fact]
-	public void J15_ControllerFindsTranslatesOpensClosesAndHides()
+	public void ControllerFindsTranslatesOpensClosesAndHides()
 	{
 		StartGame();
 		GameObject panel = new GameObject("UI_Shop", typeof(RectTransform));
@@ -115,7 +115,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	}
 
 	[Fact]
-	public void J15_OpenCloseAndHideFollowTheCallbacksAndTheAnimator()
+	public void OpenCloseAndHideFollowTheCallbacksAndTheAnimator()
 	{
 		GameObject panel = new GameObject("UI_Bag", typeof(RectTransform));
 		UIController ui = panel.AddComponent<UIController>();
@@ -168,7 +168,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	}
 
 	[Fact]
-	public void J16_EventCallsListenersPerTriggerPlaysTheClickSoundAndScales()
+	public void EventCallsListenersPerTriggerPlaysTheClickSoundAndScales()
 	{
 		StartGame();
 		AudioClip clip = AudioClip.Create("click", 8000, 1, 8000, false);
@@ -232,7 +232,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	}
 
 	[Fact]
-	public void J17_DropdownNotifiesLuaOnValueAndCloseAndLetsTheHookVetoOpening()
+	public void DropdownNotifiesLuaOnValueAndCloseAndLetsTheHookVetoOpening()
 	{
 		StartGame();
 		GameObject root = new GameObject("Root", typeof(RectTransform), typeof(Canvas));
@@ -271,7 +271,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	}
 
 	[Fact]
-	public void J18_TextTurnsUrlAndQuadTagsIntoClickableBoxesAndImages()
+	public void TextTurnsUrlAndQuadTagsIntoClickableBoxesAndImages()
 	{
 		StartGame();
 		LoadAtlas();
@@ -348,7 +348,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	}
 
 	[Fact]
-	public void J19_ScrollContentRecyclesItemsAndSnapsToPages()
+	public void ScrollContentRecyclesItemsAndSnapsToPages()
 	{
 		RectTransform panel = AddChild<RectTransform>(null, "Panel"), view = AddChild<RectTransform>(panel.gameObject, "Scroll");
 		panel.sizeDelta = new Vector2(500f, 200f);
@@ -429,7 +429,7 @@ events = 0 function OnEvent(e) events = events + 1 end";
 	}
 
 	[Fact]
-	public void J20_AnchorWaitDragThresholdAndAtlas()
+	public void AnchorWaitDragThresholdAndAtlas()
 	{
 		RectTransform parent = AddChild<RectTransform>(null, "Panel");
 		parent.sizeDelta = new Vector2(400f, 300f);
