@@ -71,8 +71,8 @@ public class SeqTestSceneMain : MonoBehaviour
 
         if (!ModelLoadCalled)
         {
-            var t = Lua.DoFunction("SeqTestLua", "GetState");
-            if ((Boolean)t[0])
+            var stateResult = Lua.DoFunction("SeqTestLua", "GetState");
+            if ((Boolean)stateResult[0])
             {
                 Debug.Log("Load Models");
 
@@ -86,8 +86,8 @@ public class SeqTestSceneMain : MonoBehaviour
 
         if (!ModelLoadCompelete)
         {
-            var t2 = Lua.DoFunction("SeqModelSetterLua", "IsLoadCompleteS");
-            if (t2.Length > 0 && (Boolean)t2[0] == true)
+            var loadResult = Lua.DoFunction("SeqModelSetterLua", "IsLoadCompleteS");
+            if (loadResult.Length > 0 && (Boolean)loadResult[0] == true)
                 ModelLoadCompelete = true;
 
             if (!ModelLoadCompelete)
