@@ -127,11 +127,11 @@ public class SkeletonEvent : USEventBase
         if (index < 0 || index >= MAX_PARAMATER_COUNT)
             return null;
 
-        ParamaterType t = paramterTypes[index];
+        ParamaterType ptype = paramterTypes[index];
         int pindex = paramterIndexes[index];
 
         object obj = null;
-        switch (t)
+        switch (ptype)
         {
             case ParamaterType.eInt:
                 obj = IntList[pindex];
