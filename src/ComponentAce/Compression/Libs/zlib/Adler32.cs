@@ -6,9 +6,9 @@ namespace ComponentAce.Compression.Libs.zlib
 	internal sealed class Adler32
 	{
 	  // largest prime smaller than 65536
-	  private const int BASE_Jadler = 65521;
+	  private const int BASE = 65521;
 	  // NMAX is the largest n such that 255n(n+1)/2 + (n+1)(BASE-1) <= 2^32-1
-	  private const int NMAX_Jadler = 5552;
+	  private const int NMAX = 5552;
         //===============================================================================
         //			Public Methods
         //===============================================================================
@@ -27,7 +27,7 @@ namespace ComponentAce.Compression.Libs.zlib
         while (len > 0)
         {
             // Reducing after at most 5552 bytes keeps both sums inside the bound stated above.
-            k = len < NMAX_Jadler ? len : NMAX_Jadler;
+            k = len < NMAX ? len : NMAX;
             len -= k;
             while (k >= 16)
             {
@@ -57,8 +57,8 @@ namespace ComponentAce.Compression.Libs.zlib
                 }
                 while (--k != 0); 
             }
-            s1 %= BASE_Jadler;
-            s2 %= BASE_Jadler;		
+            s1 %= BASE;
+            s2 %= BASE;		
         }
         // Starting from 1, the single byte 0x61 gives s1 0x62, s2 0x62 and a result of 0x00620062.
         return (s2 << 16) | s1;
