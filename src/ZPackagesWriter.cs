@@ -67,14 +67,12 @@ public class ZlibFilesPack
 
 	internal static int readword(byte[] data, int off)
 	{
-		int wd = data[off + 0] + (data[off + 1] << 8);
-		return wd;
+		return data[off + 0] + (data[off + 1] << 8);
 	}
 
 	internal static int readint(byte[] data, int off)
 	{
-		int i = data[off + 0] + (data[off + 1] << 8) + (data[off + 2] << 16) + (data[off + 3] << 24);
-		return i;
+		return data[off + 0] + (data[off + 1] << 8) + (data[off + 2] << 16) + (data[off + 3] << 24);
 	}
 
 	internal static string readstr(byte[] data, ref int off)
