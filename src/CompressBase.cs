@@ -20,7 +20,7 @@ public abstract class CompressBase : IDisposable
 
 	int mDecompressCount = 0;
 	protected int mHeadInfoSize = 0;
-	protected int mfrcvsz = 0;
+	protected int mReceivedSize = 0;
 	protected string mExtension = string.Empty;
 
 	protected string RESOURCES_LIST_FILENAME = "ResourceList";
@@ -43,13 +43,13 @@ public abstract class CompressBase : IDisposable
 
 	public float GetDecompressProgress
 	{
-		get { return mZFileInfoAy != null ? ((float)mDecompressCount / (float)mZFileInfoAy.Length) : 0f; }
+		get { return mZFileInfoAy != null ? ((float)mDecompressCount / mZFileInfoAy.Length) : 0f; }
 	}
 
 	protected virtual void Clear()
 	{
 		mHeadInfoSize = 0;
-		mfrcvsz = 0;
+		mReceivedSize = 0;
 		mDecompressCount = 0;
 	}
 
@@ -66,21 +66,21 @@ public abstract class CompressBase : IDisposable
 
 	protected virtual IEnumerator ReadInfo(byte[] data, int off, int len)
 	{
-		int cpsz = 0;
+		int copySize = 0;
 		if (len > (mHeadInfoBuffer.Length - mHeadInfoSize))
-			cpsz = (mHeadInfoBuffer.Length - mHeadInfoSize);
+			copySize = (mHeadInfoBuffer.Length - mHeadInfoSize);
 		else
-			cpsz = len;
+			copySize = len;
 
-		Array.Copy(data, off, mHeadInfoBuffer, mHeadInfoSize, cpsz);
-		mHeadInfoSize += cpsz;
+		Array.Copy(data, off, mHeadInfoBuffer, mHeadInfoSize, copySize);
+		mHeadInfoSize += copySize;
 		mZFileInfoAy = mZPackHeader.ReadInfos(mHeadInfoBuffer, 0, mHeadInfoSize);
 
 		if (mZFileInfoAy != null)
 		{
-			if (mHeadInfoSize + len - cpsz > mZPackHeader.infosSize)
+			if (mHeadInfoSize + len - copySize > mZPackHeader.infosSize)
 			{
-				yield return Coroutines.Start(ReadFile(data, off + cpsz + mZPackHeader.infosSize - mHeadInfoSize, mHeadInfoSize + len - cpsz - mZPackHeader.infosSize)).coroutine;
+				yield return Coroutines.Start(ReadFile(data, off + copySize + mZPackHeader.infosSize - mHeadInfoSize, mHeadInfoSize + len - copySize - mZPackHeader.infosSize)).coroutine;
 			}
 		}
 		else
@@ -108,14 +108,14 @@ public abstract class CompressBase : IDisposable
 
 			mExtension = (mZFileInfoAy[i].name == RESOURCES_LIST_FILENAME) ? TXT_FORMAT : RESOURCES_EXTENSION;
 
-			int need = mZFileInfoAy[i].cmpSize - mfrcvsz;
+			int need = mZFileInfoAy[i].cmpSize - mReceivedSize;
 			int add = need > len ? len : need;
 			string savefile = GetSaveFilePath(mZFileInfoAy[i].name);
 
 
 			mDataWirte.Write(data, off, add);
 			off += add;
-			mfrcvsz += add;
+			mReceivedSize += add;
 
 			if (need <= len)
 			{
@@ -125,7 +125,7 @@ public abstract class CompressBase : IDisposable
 				mDataWirte.Dispose();
 				mDataWirte = null;
 				++mDecompressCount;
-				mfrcvsz = 0;
+				mReceivedSize = 0;
 			}
 		}
 	}
@@ -140,21 +140,21 @@ public abstract class CompressBase : IDisposable
 
 	protected virtual void ReadInfoTest(byte[] data, int off, int len)
 	{
-		int cpsz = 0;
+		int copySize = 0;
 		if (len > (mHeadInfoBuffer.Length - mHeadInfoSize))
-			cpsz = (mHeadInfoBuffer.Length - mHeadInfoSize);
+			copySize = (mHeadInfoBuffer.Length - mHeadInfoSize);
 		else
-			cpsz = len;
+			copySize = len;
 
-		Array.Copy(data, off, mHeadInfoBuffer, mHeadInfoSize, cpsz);
-		mHeadInfoSize += cpsz;
+		Array.Copy(data, off, mHeadInfoBuffer, mHeadInfoSize, copySize);
+		mHeadInfoSize += copySize;
 		mZFileInfoAy = mZPackHeader.ReadInfos(mHeadInfoBuffer, 0, mHeadInfoSize);
 
 		if (mZFileInfoAy != null)
 		{
-			if (mHeadInfoSize + len - cpsz > mZPackHeader.infosSize)
+			if (mHeadInfoSize + len - copySize > mZPackHeader.infosSize)
 			{
-				ReadFileTest(data, off + cpsz + mZPackHeader.infosSize - mHeadInfoSize, mHeadInfoSize + len - cpsz - mZPackHeader.infosSize);
+				ReadFileTest(data, off + copySize + mZPackHeader.infosSize - mHeadInfoSize, mHeadInfoSize + len - copySize - mZPackHeader.infosSize);
 			}
 		}
 		else
@@ -177,13 +177,13 @@ public abstract class CompressBase : IDisposable
 
 			mExtension = (mZFileInfoAy[i].name == RESOURCES_LIST_FILENAME) ? TXT_FORMAT : RESOURCES_EXTENSION;
 
-			int need = mZFileInfoAy[i].cmpSize - mfrcvsz;
+			int need = mZFileInfoAy[i].cmpSize - mReceivedSize;
 			int add = need > len ? len : need;
 			string savefile = GetSaveFilePath(mZFileInfoAy[i].name);
 
 			mDataWirte.Write(data, off, add);
 			off += add;
-			mfrcvsz += add;
+			mReceivedSize += add;
 
 			if (need <= len)
 			{
@@ -196,7 +196,7 @@ public abstract class CompressBase : IDisposable
 				mDataWirte.Dispose();
 				mDataWirte = null;
 				++mDecompressCount;
-				mfrcvsz = 0;
+				mReceivedSize = 0;
 			}
 		}
 	}
