@@ -121,7 +121,7 @@ public class UIScrollContent : MonoBehaviour
         {
             // Existing items are kept, so calling this again creates only the missing ones.
             if (i < scrollItems.Count) continue;
-            RectTransform item = Instantiate(scrollItem) as RectTransform;
+            RectTransform item = Instantiate(scrollItem);
             item.SetParent(scrollItem.parent);
             item.anchorMin = scrollItem.anchorMin;
             item.anchorMax = scrollItem.anchorMax;
@@ -170,8 +170,8 @@ public class UIScrollContent : MonoBehaviour
     {
         // Content length along the scroll axis is the number of columns or rows times spacing,
         // e.g. 25 entries with 4 per column gives 7 columns.
-        rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, border.x * 2 + (horizontal ? Mathf.CeilToInt((float)this.maxCount / (float)verticalCount) * spacing.x : (horizontalCount * spacing.x)));
-        rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, -border.y * 2 + (vertical ? Mathf.CeilToInt((float)this.maxCount / (float)horizontalCount) * spacing.y : (verticalCount * spacing.y)));
+        rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, border.x * 2 + (horizontal ? Mathf.CeilToInt((float)this.maxCount / verticalCount) * spacing.x : (horizontalCount * spacing.x)));
+        rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, -border.y * 2 + (vertical ? Mathf.CeilToInt((float)this.maxCount / horizontalCount) * spacing.y : (verticalCount * spacing.y)));
         if (horizontal)
         {
             // Scrolling is disabled when the content fits inside the viewport.
@@ -200,12 +200,12 @@ public class UIScrollContent : MonoBehaviour
                 if (!scrollRect.horizontal) dataIndex = 0;
                 // The index is rounded down to its column, or to its row in the branch below, so
                 // the list starts with that line at the edge.
-                rectTransform.anchoredPosition = new Vector2(Mathf.FloorToInt((float)(dataIndex / verticalCount)) * spacing.x * -reversX, 0);
+                rectTransform.anchoredPosition = new Vector2(Mathf.FloorToInt(dataIndex / verticalCount) * spacing.x * -reversX, 0);
             }
             else
             {
                 if (!scrollRect.vertical) dataIndex = 0;
-                rectTransform.anchoredPosition = new Vector2(0, Mathf.FloorToInt((float)(dataIndex / horizontalCount)) * spacing.y * -reversY);
+                rectTransform.anchoredPosition = new Vector2(0, Mathf.FloorToInt(dataIndex / horizontalCount) * spacing.y * -reversY);
             }
         }
     }

@@ -99,7 +99,7 @@ public class UIScrollOnCenter : MonoBehaviour, IBeginDragHandler, IEndDragHandle
 
         InitPagePoint();
         InitPageSwitch();
-        SetCurrentPage(Mathf.FloorToInt((float)(dataIndex / rowCount)));
+        SetCurrentPage(Mathf.FloorToInt(dataIndex / rowCount));
     }
 
     public void OnBeginDrag(PointerEventData eventData)
