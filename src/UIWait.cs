@@ -21,7 +21,7 @@ public class UIWait : MonoBehaviour
             case Artifact.EState.LuaInitializing:
                 // The slider stays hidden until progress leaves zero, and the raw progress value
                 // is the format argument.
-                slider_Progress.gameObject.SetActive((!(CGResource.luaProgress == 0f)));
+                slider_Progress.gameObject.SetActive(CGResource.luaProgress != 0f);
                 slider_Progress.value = CGResource.luaProgress;
                 text_Progress.text = string.Format(ConstString.Inst.GameLoading, CGResource.luaProgress);
                 break;
