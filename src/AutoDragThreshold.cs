@@ -14,13 +14,13 @@ public class AutoDragThreshold : MonoBehaviour
 
     void Start()
     {
-        EventSystem ec = GetComponent<EventSystem>();
+        EventSystem eventSystem = GetComponent<EventSystem>();
 
-        if(ec != null)
+        if(eventSystem != null)
         {
             // Computed once at Start, so a later resolution change is not applied. For example,
             // 1920 × 0.01 = 19.2 gives 19 pixels.
-            ec.pixelDragThreshold = Mathf.FloorToInt(Screen.width * threshold);
+            eventSystem.pixelDragThreshold = Mathf.FloorToInt(Screen.width * threshold);
         }
     }
 }
