@@ -258,25 +258,25 @@ public class CGParticle : MonoBehaviour
 
 	static void ReleaseParticleCache()
 	{
-		List<ushort> particleeleteDevice = new List<ushort>();
+		List<ushort> releasedIds = new List<ushort>();
 		LastCleanFrame = Time.frameCount;
-		foreach (var time in particleCacheTime.Keys)
+		foreach (var id in particleCacheTime.Keys)
 		{
 			// The age limit shrinks as the cache grows: 20 s at 30-50 entries, 10 s up to 80, 5 s
 			// up to 100, 1 s beyond; the 50 and 80 boundaries fall in the lower band.
-			if(DetermineReleaseParticle (particleCacheTime.Count, particleCacheTime [time]))
+			if(DetermineReleaseParticle (particleCacheTime.Count, particleCacheTime [id]))
 			{
-				particleeleteDevice.Add(time);
+				releasedIds.Add(id);
 			}
 		}
 
-		for (int i = 0; i < particleeleteDevice.Count; i++) 
+		for (int i = 0; i < releasedIds.Count; i++) 
 		{
-			particleCache.Remove(particleeleteDevice[i]);
-			particleCacheTime.Remove(particleeleteDevice[i]);
+			particleCache.Remove(releasedIds[i]);
+			particleCacheTime.Remove(releasedIds[i]);
 		}
 
-		unloadedParticleCache += particleeleteDevice.Count;
+		unloadedParticleCache += releasedIds.Count;
 		// Unloading unused assets is deferred until more than 20 entries have been evicted,
 		// because the call is costly.
 		if (unloadedParticleCache > 20) 
