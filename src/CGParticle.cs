@@ -122,18 +122,18 @@ public class CGParticle : MonoBehaviour
 	{
 		var particleKeys = new ushort[particleTable.Count];
 		particleTable.Keys.CopyTo (particleKeys, 0);
-		List<CGParticle> particle;
+		List<CGParticle> particles;
 		int i = 0;
 		for (; i < particleKeys.Length; ++i) 
 		{
 			// Keys are copied first because the table may not change while it is enumerated; a
 			// missing key ends the whole loop.
-			if (!particleTable.TryGetValue(particleKeys[i], out particle))
+			if (!particleTable.TryGetValue(particleKeys[i], out particles))
 				return;
-			for (int j = particle.Count - 1; j >= 0; --j)
+			for (int j = particles.Count - 1; j >= 0; --j)
 			{
-				Destroy(particle[j].gameObject);
-				particle.RemoveAt(j);
+				Destroy(particles[j].gameObject);
+				particles.RemoveAt(j);
 			}
 		}
 	}
@@ -145,17 +145,17 @@ public class CGParticle : MonoBehaviour
 
 	public static void Stop(ushort particleId, Transform parent)
 	{
-		List<CGParticle> particle;
-		if (!particleTable.TryGetValue(particleId, out particle))
+		List<CGParticle> particles;
+		if (!particleTable.TryGetValue(particleId, out particles))
 			return;
-		for (int i = particle.Count - 1; i >= 0; --i) 
+		for (int i = particles.Count - 1; i >= 0; --i) 
 		{
 			// A null parent stops every instance of the id; otherwise only those directly under
 			// that parent.
-			if (null != parent && parent != particle[i].transform.parent)
+			if (null != parent && parent != particles[i].transform.parent)
 				continue;
-			Destroy(particle[i].gameObject);
-			particle.RemoveAt(i);
+			Destroy(particles[i].gameObject);
+			particles.RemoveAt(i);
 		}
 	}
 
