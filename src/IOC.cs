@@ -150,12 +150,12 @@ public class IOC : MonoBehaviour {
                 rayCaster.farClipPlane = camera.farClipPlane;
             }
 
-            int pi = cullingGroup.QueryIndices(true, sphereIndices, 0);
-            for (int j = 0; j < pi; j++)
+            int visibleCount = cullingGroup.QueryIndices(true, sphereIndices, 0);
+            for (int j = 0; j < visibleCount; j++)
             {
                 // One ray per visible sphere each frame; the wrap keeps the persisted index inside
                 // the current visible count.
-                if (currentSphereIndex >= pi) currentSphereIndex = 0;
+                if (currentSphereIndex >= visibleCount) currentSphereIndex = 0;
                 BoundingSphere sphere = boundingSpheres[sphereIndices[currentSphereIndex]];
                 // Aiming at a random point on the sphere surface lets successive frames probe
                 // different parts of the object.
@@ -168,7 +168,7 @@ public class IOC : MonoBehaviour {
             }
 
             // The loop bound is inclusive, so samples + 1 viewport rays are cast per frame.
-            for (int i2 = 0; i2 <= samples; i2++)
+            for (int sample = 0; sample <= samples; sample++)
             {
                 if (haltonIndex >= pixels) haltonIndex = 0;
                 r = rayCaster.ViewportPointToRay(new Vector3(hx[haltonIndex], hy[haltonIndex], 0));
