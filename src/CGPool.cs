@@ -53,7 +53,7 @@ public class CGPool : MonoBehaviour
 
 		// Popped objects are returned as Recover left them, inactive; the caller has to activate
 		// them.
-		GameObject go = pool.Count > 0 ? pool.Pop() : Instantiate(cache, transform, true) as GameObject;
+		GameObject go = pool.Count > 0 ? pool.Pop() : Instantiate(cache, transform, true);
 		go.name = assetName + "_";
 		LuaInterface.LuaFunction callback = (LuaInterface.LuaFunction)args[0];
 		if(callback != null)
