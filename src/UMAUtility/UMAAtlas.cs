@@ -37,8 +37,7 @@ namespace UMAUtility {
         }
 
         public static Vector2 operator*(UVMap lhs, Vector2 rhs) {
-            Vector2 result = new Vector2(lhs.m00 * rhs.x + lhs.m01, lhs.m10 * rhs.y + lhs.m11);
-            return result;
+            return new Vector2(lhs.m00 * rhs.x + lhs.m01, lhs.m10 * rhs.y + lhs.m11);
         }
     }
     
@@ -114,8 +113,8 @@ namespace UMAUtility {
         /// first if it runs at all. For example, x 256..512 in 1024 becomes 0.25..0.5.
         /// </summary>
         public Rect[] OverlayUV() {
-            float mulX = 1 / (float)cropResolution.x;
-            float mulY = 1 / (float)cropResolution.y;
+            float mulX = 1 / cropResolution.x;
+            float mulY = 1 / cropResolution.y;
             Rect[] ovUVRects = new Rect[ovDefs.Count];
             for (int i = 0; i < ovDefs.Count; i++) {
                 Rect ar = ovDefs[i].atlasRegion;
@@ -134,8 +133,8 @@ namespace UMAUtility {
         /// and m01 250/1024.
         /// </summary>
         public UVMap[] OverlayUVMap() {
-            float picDimX = 1 / (float)cropResolution.x;
-            float picDimY = 1 / (float)cropResolution.y;
+            float picDimX = 1 / cropResolution.x;
+            float picDimY = 1 / cropResolution.y;
             UVMap[] ovUVMaps = new UVMap[ovDefs.Count];
             for (int i = 0; i < ovDefs.Count; i++) {
                 OverlayElement srcOV = ovDefs[i].source;
