@@ -33,14 +33,14 @@ namespace UMAUtility
             for (int i = 0; i < result.Length - 1; i++)
             {
                 int best = i;
-                float minimum_area = result[i].Area;
+                float largest_area = result[i].Area;
                 for (int j = i + 1; j < result.Length; j++)
                 {
                     float area = result[j].Area;
-                    if (area > minimum_area)
+                    if (area > largest_area)
                     {
                         best = j;
-                        minimum_area = area;
+                        largest_area = area;
                     }
                 }
                 if (i != best)
