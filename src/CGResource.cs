@@ -183,23 +183,23 @@ public class CGResource : MonoBehaviour
     {
 		string tempUrl = "https://";
 
-        var www_01 = new WWW("http://ftp.resources.example/ArtifactTW/DownloadUrl_ANDROID.txt?" + System.DateTime.Now.ToOADate().ToString());
+        var www = new WWW("http://ftp.resources.example/ArtifactTW/DownloadUrl_ANDROID.txt?" + System.DateTime.Now.ToOADate().ToString());
 
         string versionForUrl = EArea.TW.ToString();
 
-        while (!www_01.isDone)
+        while (!www.isDone)
         {
             yield return new WaitForFixedUpdate();
         }
 
-        if (!string.IsNullOrEmpty(www_01.error))
+        if (!string.IsNullOrEmpty(www.error))
         {
             //download fail
 			tempUrl = "https://";
         }
         else 
         {
-            DownloadUrlData[] downloadUrl = JsonConvert.DeserializeObject<DownloadUrlData[]>(www_01.text);
+            DownloadUrlData[] downloadUrl = JsonConvert.DeserializeObject<DownloadUrlData[]>(www.text);
             for (int i = 0; i < downloadUrl.Length; i++)
             {
                 if (downloadUrl[i].Version == versionForUrl)
@@ -209,8 +209,8 @@ public class CGResource : MonoBehaviour
             }
         }
 
-        www_01.Dispose();
-        www_01 = null;
+        www.Dispose();
+        www = null;
 
         instance.uiCGResource.SetActive(true);
         instance.text_Title.text = ConstString.Inst.ERRORTEXT_TITLE;
@@ -229,7 +229,7 @@ public class CGResource : MonoBehaviour
     static IEnumerator CheckVersionCoroutine_Sub_CheckResourceSubUrl()
     {
         WWW www = new WWW("http://ftp.resources.example/ArtifactTW/ResourcePath_Sub_ANDROID.txt?" + System.DateTime.Now.ToOADate().ToString());
-        string noew_area = EArea.TW.ToString();
+        string currentArea = EArea.TW.ToString();
 
         while (!www.isDone)
         {
@@ -245,7 +245,7 @@ public class CGResource : MonoBehaviour
 
         for (int i = 0; i < subPathList.Length; i++)
         {
-            if (subPathList[i].Area == noew_area)
+            if (subPathList[i].Area == currentArea)
             {
                 AreaSubPath = subPathList[i].SubPath;
                 break;
@@ -702,29 +702,29 @@ public class CGResource : MonoBehaviour
 
         if (assetPath.Contains("://"))
         {
-            WWW www_01 = new WWW(assetPath);
+            WWW www = new WWW(assetPath);
 
-            while (!www_01.isDone)
+            while (!www.isDone)
             {
             }
 
             string result = string.Empty;
             try
             {
-                result = string.IsNullOrEmpty(www_01.error) ?
-                Encoding.UTF8.GetString(www_01.bytes, 0, www_01.bytes.Length) : string.Empty;
+                result = string.IsNullOrEmpty(www.error) ?
+                Encoding.UTF8.GetString(www.bytes, 0, www.bytes.Length) : string.Empty;
 
-                if (www_01.error == null)
+                if (www.error == null)
                 {
                     Debugger.LogError(result);
                 }
                 else
                 {
-                    Debugger.LogError(www_01.error);
+                    Debugger.LogError(www.error);
                 }
 
-                www_01.Dispose();
-                www_01 = null;
+                www.Dispose();
+                www = null;
             }
             catch (Exception e) {
                 Debugger.LogError(e.Message);
