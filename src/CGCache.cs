@@ -10,8 +10,7 @@ public class CGCache : MonoBehaviour
     public static CGCache Create(string name)
     {
         GameObject go = new GameObject("CGCache" + name);
-        CGCache cache = go.AddComponent<CGCache>();
-        return cache;
+        return go.AddComponent<CGCache>();
     }
 
     public void Get(string assetName, LuaFunction callback)

@@ -636,7 +636,7 @@ public class CGResource : MonoBehaviour
 
         if (string.IsNullOrEmpty(www.error))
         {
-            bytes = bytes = www.bytes;
+            bytes = www.bytes;
         }
 
         www.Dispose();
@@ -1426,9 +1426,7 @@ public class CGResource : MonoBehaviour
 
         string filename = "ResourceList.txt";
         
-        var readtext = ReadText(filename);
-
-        bundleContainer = JsonConvert.DeserializeObject<BundleContainer>(readtext);
+        bundleContainer = JsonConvert.DeserializeObject<BundleContainer>(ReadText(filename));
         
         BundleContainer downloadbundleContainer = null;
         
