@@ -13,7 +13,7 @@ public static class RMSDownlaod
   private static void OnResponse(IAsyncResult asyncResult)
   {
     string url = string.Empty;
-    var requestState = (RMSWebLoad.RequestState)null;
+    RMSWebLoad.RequestState requestState = null;
     try
     {
       requestState = (RMSWebLoad.RequestState)asyncResult.AsyncState;
@@ -63,7 +63,7 @@ public static class RMSDownlaod
 
   private static void OnRead(IAsyncResult asyncResult)
   {
-    var requestState = (RMSWebLoad.RequestState)null;
+    RMSWebLoad.RequestState requestState = null;
     try
     {
       requestState = (RMSWebLoad.RequestState)asyncResult.AsyncState;
@@ -72,7 +72,7 @@ public static class RMSDownlaod
       int read = requestState.responseStream.EndRead(asyncResult);
       if (read > 0)
       {
-        if ((requestState.saveFileStream) == null)
+        if (requestState.saveFileStream == null)
           requestState.saveFileStream = new FileStream(requestState.savePath, FileMode.Create);
 
         // Counters change only on the main thread, so they may lag behind the bytes already
@@ -146,7 +146,7 @@ public static class RMSDownlaod
              int read = requestState.responseStream.EndRead(ar);
              if (read > 0)
              {
-               if ((requestState.saveFileStream) == null)
+               if (requestState.saveFileStream == null)
                  requestState.saveFileStream = new FileStream(requestState.savePath, FileMode.Create);
 
                Loom.QueueOnMainThread(() =>
