@@ -311,7 +311,7 @@ public static class RMSWebLoad
     {
         // A failure here ends the run through errorMsg; otherwise done would wait for this
         // coroutine forever.
-        bool read = false;
+        bool decompressed = false;
         try
         {
             using (FileStream fileStream = new FileStream(requestState.savePath, FileMode.Open))
@@ -331,11 +331,11 @@ public static class RMSWebLoad
                     }
                 }
             }
-            read = true;
+            decompressed = true;
         }
         finally
         {
-            if (!read)
+            if (!decompressed)
             {
                 errorMsg = "Decompress fail " + requestState.bundleInfo.name;
             }
