@@ -20,10 +20,10 @@ public class AsyncClientSocket
 	private object currentStatusLock = new object();
 	private ENetStatus mCurrentStatus = ENetStatus.None;
 	/// <summary>
-	/// -1 means no code. SocketError 0 is Success, and the handlers ignore exceptions that carry
-	/// it.
+	/// SocketError.SocketError (-1) means no code. SocketError 0 is Success, and the handlers
+	/// ignore exceptions that carry it.
 	/// </summary>
-	private SocketError errorCode = (SocketError)(-1);
+	private SocketError errorCode = SocketError.SocketError;
 
 	public AsyncSocketCommandHandler CommandHandler = null;
 
@@ -123,7 +123,7 @@ public class AsyncClientSocket
 					return;
 				}
 
-				Debug.LogWarning( "Current Status " + mCurrentStatus + " -> " + value + (errorCode == (SocketError)(-1) ? string.Empty : " Error Code = " + errorCode ) );
+				Debug.LogWarning( "Current Status " + mCurrentStatus + " -> " + value + (errorCode == SocketError.SocketError ? string.Empty : " Error Code = " + errorCode ) );
 
 				mCurrentStatus = value;
 			}
@@ -153,7 +153,7 @@ public class AsyncClientSocket
 			{
 				Debug.LogError( "Socket Shutdown SocketException" + e.Message );
 
-				if( e.SocketErrorCode != (SocketError)(0) )
+				if( e.SocketErrorCode != SocketError.Success )
 				{
 					errorCode = e.SocketErrorCode;
 					currentStatus = ENetStatus.Error;
@@ -163,7 +163,7 @@ public class AsyncClientSocket
 			{
 				Debug.LogError( "Socket Shutdown Exception : " + e.Message );
 
-				errorCode = (SocketError)(-1);
+				errorCode = SocketError.SocketError;
 				currentStatus = ENetStatus.Error;
 			}
 
@@ -175,7 +175,7 @@ public class AsyncClientSocket
 			{
 				Debug.LogError( "Socket Close SocketException" + e.Message );
 
-				if( e.SocketErrorCode != (SocketError)(0) )
+				if( e.SocketErrorCode != SocketError.Success )
 				{
 					errorCode = e.SocketErrorCode;
 					currentStatus = ENetStatus.Error;
@@ -185,13 +185,13 @@ public class AsyncClientSocket
 			{
 				Debug.LogError( "Socket Close Exception : " + e.Message );
 
-				errorCode = (SocketError)(-1);
+				errorCode = SocketError.SocketError;
 				currentStatus = ENetStatus.Error;
 			}
 
 			socket = null;
 
-			errorCode = (SocketError)(-1);
+			errorCode = SocketError.SocketError;
 			// OnDisconnected fires here, unless Update already raised it for a connection the server
 			// closed. lastStatus then drops to None without another event, and Connect becomes
 			// possible again.
@@ -199,7 +199,7 @@ public class AsyncClientSocket
 			lastStatus = ENetStatus.Disconnected;
 		}
 
-		errorCode = (SocketError)(-1);
+		errorCode = SocketError.SocketError;
 		currentStatus = ENetStatus.None;
 		lastStatus = ENetStatus.None;
 	}
@@ -231,7 +231,7 @@ public class AsyncClientSocket
 		try
 		{
 		    //Connect Check Errorcode.
-			errorCode = (SocketError)(-1);
+			errorCode = SocketError.SocketError;
 			// Set before BeginConnect so that a fast callback's Connected is not overwritten by
 			// Connecting.
 			currentStatus = ENetStatus.Connecting;
@@ -243,7 +243,7 @@ public class AsyncClientSocket
 		{
 		    Debug.LogError( "Connect SocketException : " + e.Message );
 
-		    if( e.SocketErrorCode != (SocketError)(0) )
+		    if( e.SocketErrorCode != SocketError.Success )
 		    {
 		        errorCode = e.SocketErrorCode;
 		        currentStatus = ENetStatus.Error;
@@ -253,7 +253,7 @@ public class AsyncClientSocket
 		{
 		    Debug.LogError( "Connect Exception : " + e.Message );
 
-		    errorCode = (SocketError)(-1);
+		    errorCode = SocketError.SocketError;
 		    currentStatus = ENetStatus.Error;
 		}
 	}
@@ -265,14 +265,14 @@ public class AsyncClientSocket
 			socket = (Socket) ar.AsyncState;
 			socket.EndConnect( ar );
 
-			errorCode = (SocketError)(-1);
+			errorCode = SocketError.SocketError;
 			currentStatus = ENetStatus.Connected;
 		}
 		catch( SocketException e )
 		{
 		    Debug.LogError( "ConnectCallback SocketException : " + e.Message );
 
-		    if( e.SocketErrorCode != (SocketError)(0) )
+		    if( e.SocketErrorCode != SocketError.Success )
 		    {
 		        errorCode = e.SocketErrorCode;
 		        currentStatus = ENetStatus.Error;
@@ -282,7 +282,7 @@ public class AsyncClientSocket
 		{
 		    Debug.LogError( "ConnectCallback Exception : " + e.Message );
 
-		    errorCode = (SocketError)(-1);
+		    errorCode = SocketError.SocketError;
 		    currentStatus = ENetStatus.Error;
 		}
 	}
@@ -310,7 +310,7 @@ public class AsyncClientSocket
 		{
 		    Debug.LogError( "Send SocketException : " + e.Message );
 
-		    if( e.SocketErrorCode != (SocketError)(0) )
+		    if( e.SocketErrorCode != SocketError.Success )
 		    {
 		        errorCode = e.SocketErrorCode;
 		        currentStatus = ENetStatus.Error;
@@ -320,7 +320,7 @@ public class AsyncClientSocket
 		{
 		    Debug.LogError( "Send Exception : " + e.Message );
 
-		    errorCode = (SocketError)(-1);
+		    errorCode = SocketError.SocketError;
 		    currentStatus = ENetStatus.Error;
 		}
 	}
@@ -358,7 +358,7 @@ public class AsyncClientSocket
 		{
 		    Debug.LogError( "Receive SocketException : " + e.Message );
 
-		    if( e.SocketErrorCode != (SocketError)(0) )
+		    if( e.SocketErrorCode != SocketError.Success )
 		    {
 		        errorCode = e.SocketErrorCode;
 		        currentStatus = ENetStatus.Error;
@@ -368,7 +368,7 @@ public class AsyncClientSocket
 		{
 		    Debug.LogError( "Receive Exception : " + e.Message );
 
-		    errorCode = (SocketError)(-1);
+		    errorCode = SocketError.SocketError;
 		    currentStatus = ENetStatus.Error;
 		}
 	}
