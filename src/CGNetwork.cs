@@ -154,9 +154,8 @@ public class CGNetwork : MonoBehaviour
             // In debug mode, ConnectIP_Str ("host" or "host:port") overrides both arguments;
             // without a ':' the caller's port is kept.
             string [] arySplit = ConnectIP_Str.Split( ':' );
-            bool bResult = arySplit.Length > 1;
             address = arySplit[0];
-            if ( bResult )
+            if ( arySplit.Length > 1 )
                 port = Convert.ToInt32( arySplit[1] );
 
             instance.asyncClient.Disconnect();
@@ -334,17 +333,17 @@ public class CGNetwork : MonoBehaviour
         }
 
         // 取得封包長度
-        UInt16 obj = BitConverter.ToUInt16(recPacket.GetData(), recPacket.ReadIndex + 2);
+        UInt16 frameLength = BitConverter.ToUInt16(recPacket.GetData(), recPacket.ReadIndex + 2);
 
         // The length field counts the 6 header bytes; a smaller value cannot be a real frame.
-        if (obj < COMMAND_HEADER_LENGTH)
+        if (frameLength < COMMAND_HEADER_LENGTH)
         {
             // 封包長度小於標頭長度 資料錯誤
             return EDecodeResult.ERR_HeaderCode;
         }
 
         // 實際長度 - 封包標頭長度
-        int length = (int)obj - COMMAND_HEADER_LENGTH;
+        int length = frameLength - COMMAND_HEADER_LENGTH;
 
         // Example: length field 10 means a 4-byte body, so 10 bytes must be buffered before
         // decoding goes on.
