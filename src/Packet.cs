@@ -293,7 +293,7 @@ public class Packet
         int value = 0;
         if (readIndex + size <= writeIndex)
         {
-            value = (int)(data[readIndex] | data[readIndex + 1] << 8 | data[readIndex + 2] << 16 | data[readIndex + 3] << 24);
+            value = data[readIndex] | data[readIndex + 1] << 8 | data[readIndex + 2] << 16 | data[readIndex + 3] << 24;
             readIndex += size;
         }
         return value;
@@ -583,9 +583,9 @@ public class Packet
                         {
                             // Each element's current value picks its type, so new arrays of value
                             // types decode as their element type.
-                            object obj = array.GetValue(j) ?? NewValue(fields[i].FieldType.GetElementType());
-                            Read(ref obj);
-                            array.SetValue(obj, j);
+                            object element = array.GetValue(j) ?? NewValue(fields[i].FieldType.GetElementType());
+                            Read(ref element);
+                            array.SetValue(element, j);
                         }
                     }
                 }
@@ -593,9 +593,9 @@ public class Packet
                 {
                     if (!fields[i].IsLiteral)
                     {
-                        object obj = fields[i].GetValue(value) ?? NewValue(fields[i].FieldType);
-                        Read(ref obj);
-                        fields[i].SetValue(value, obj);
+                        object fieldValue = fields[i].GetValue(value) ?? NewValue(fields[i].FieldType);
+                        Read(ref fieldValue);
+                        fields[i].SetValue(value, fieldValue);
                     }
                 }
             }
