@@ -26,9 +26,7 @@ public static class LuaHelper
     public static Type GetType(string classname)
 	{
 		Assembly assb = Assembly.GetExecutingAssembly();
-		Type t = null;
-		t = assb.GetType(classname);
-		return t;
+		return assb.GetType(classname);
 	}
 
 	/// <summary>
@@ -501,6 +499,6 @@ public static class LuaHelper
 
 	public static int GetBuildVer()
 	{
-        return 192;
+        return BuildVerHelper.BuildCount;
     } 
 }
