@@ -60,18 +60,18 @@ public class Pathfinding_RecastGraphWrap
 		// 20 bits (mask 1048575 = 2^20 - 1) hold the vertex index. Shifting right by 20 gives the
 		// tile index field (mask 2047 = 2^11 - 1). Bit 31 is a one-bit border flag. Example: tile
 		// 3 and vertex 5 packed this way give (3 << 20) | 5 = 3145733.
-		L.RegConstant("VertexIndexMask", (double)1048575.0);
+		L.RegConstant("VertexIndexMask", 1048575.0);
 		// 2047 is 11 bits wide and starts at bit 20, so it fills bits 20 to 30. That leaves bit 31
 		// free for the border flag and keeps the two fields from overlapping.
-		L.RegConstant("TileIndexMask", (double)2047.0);
+		L.RegConstant("TileIndexMask", 2047.0);
 		// These are pushed to Lua as doubles, so scripts decode packed indices with Lua
 		// arithmetic. Keep them in step with the values GetVertex, GetTileIndex and
 		// GetVertexArrayIndex expect.
-		L.RegConstant("TileIndexOffset", (double)20.0);
-		L.RegConstant("BorderVertexMask", (double)1.0);
+		L.RegConstant("TileIndexOffset", 20.0);
+		L.RegConstant("BorderVertexMask", 1.0);
 		// The border flag sits in the sign bit of a 32-bit int. A packed value with this bit set
 		// is negative when Lua reads it as a signed integer.
-		L.RegConstant("BorderVertexOffset", (double)31.0);
+		L.RegConstant("BorderVertexOffset", 31.0);
 		L.RegVar("dynamic", new LuaCSFunction(get_dynamic), new LuaCSFunction(set_dynamic));
 		L.RegVar("characterRadius", new LuaCSFunction(get_characterRadius), new LuaCSFunction(set_characterRadius));
 		L.RegVar("contourMaxError", new LuaCSFunction(get_contourMaxError), new LuaCSFunction(set_contourMaxError));
